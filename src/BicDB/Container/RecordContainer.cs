@@ -37,3 +37,42 @@ namespace BicDB.Container
         MutableDictionaryContainer Property { get; }
     }
 }
+
+namespace BicDB.Container
+{
+    using BicDB.Storage;
+
+    /// <summary>
+    /// Columns keep the order they were added in; that is also the order they are saved in.
+    /// </summary>
+    public class RecordContainer : OrderedDictionary<string, IDataBase>, IRecordContainer
+    {
+        public IRecordContainerParent Parent { get; set; }
+        public Action<IRecordContainer, string> OnChangedValueActions { get; set; }
+
+        public void NotifyChanged(string _message = "") => OnChangedValueActions?.Invoke(this, _message);
+        public void AddManagedColumn(string _key, IDataBase _value) => Add(_key, _value);
+
+        /// <summary>
+        /// Columns are matched by name; those missing on either side are left alone.
+        /// </summary>
+        public void CopyBy(IRecordContainer _model)
+        {
+            string json = string.Empty;
+            int counter = 0;
+            _model.BuildFormattedString(ref json, JsonFormatter.Instance);
+            BuildVariable(ref json, ref counter, JsonParser.Instance);
+        }
+
+        /// <summary>
+        /// Removes the record's own listeners; the columns keep theirs.
+        /// </summary>
+        public void ClearNotifyAndBinding() => OnChangedValueActions = null;
+
+        public DataType Type => DataType.Record;
+        public IVariable AsVariable => null;
+        public T As<T>() where T : class, IDataBase => this as T;
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((IRecordContainer)this, ref _json);
+    }
+}

@@ -3,7 +3,6 @@ using System;
 using BicDB.Storage;
 using BicUtil.SingletonBase;
 using UnityEngine;
-using BicDB.Type;
 using BicDB;
 
 namespace NorraRo.HandShop

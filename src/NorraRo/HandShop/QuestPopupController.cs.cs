@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using BicUtil.UIFlow;
+using BicUtil.SingletonBase;
 using NorraRo.Data;
 using NorraRo.UI;
-using NorraRo.Sound;
 
 
 namespace NorraRo.HandShop

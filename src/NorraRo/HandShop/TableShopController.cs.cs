@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using BicUtil.UIFlow;
+using BicUtil.SingletonBase;
 using BicUtil.ClassInitializer;
 using NorraRo.Data;
 using NorraRo.UI;
-using NorraRo.Ball;
 using NorraRo.TableShop;
 
 

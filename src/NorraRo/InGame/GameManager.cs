@@ -1,11 +1,8 @@
 using NorraRo.Data;
 using NorraRo.InGame.Aim;
-using NorraRo.InGame.Controler;
 using NorraRo.InGame.Ball;
-using BicUtil.InputManager;
 using UnityEngine;
 using System;
-using BicUtil.AudioManager;
 using BicUtil.ClassInitializer;
 using NorraRo.Models;
 using BicDB.Variable;

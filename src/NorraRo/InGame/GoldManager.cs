@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using NorraRo.InGame.Wall;
 using UnityEngine;
 using BicUtil.ObjectPuller;
-using BicUtil.AudioManager;
 using System;
 using NorraRo.Models;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using BicUtil.UIFlow;
-using NorraRo.Sound;
+using BicUtil.SingletonBase;
 
 namespace NorraRo.InGame
 {

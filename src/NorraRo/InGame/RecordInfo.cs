@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using NorraRo.InGame.Ball;
 using UnityEngine;
-using BicUtil.TimerSystem;
 
 namespace NorraRo.InGame
 {

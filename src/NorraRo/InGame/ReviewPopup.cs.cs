@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using BicUtil.UIFlow;
+using BicUtil.SingletonBase;
 using NorraRo.Data;
 using NorraRo.UI;
-using NorraRo.Ball;
-using NorraRo.Ball.Data;
 
 namespace NorraRo.InGame
 {

@@ -9,7 +9,6 @@ using NorraRo.Data;
 using NorraRo.InGame.Wall;
 
 using BicUtil.SingletonBase;
-using BicUtil.CatmullRom;
 using BicUtil.ClassInitializer;
 using BicUtil.ObjectPuller;
 

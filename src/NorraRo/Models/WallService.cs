@@ -6,7 +6,6 @@ using NorraRo.InGame.Wall;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using BicDB.Type;
 
 namespace NorraRo.Models
 {

@@ -169,15 +169,15 @@ namespace NorraRo.Tutorial
 
             // Feeds simulated touches to the aim input so the hand animation drags aim left and
             // back.
-            touchNotifier.OnTouchDown(new Vector2(100, 100));
+            touchNotifier.OnTouchDown.Invoke(new Vector2(100, 100));
             LeanTween.value((Vector2 r) =>
-            { controlHand.transform.position = r; touchNotifier.OnTouchMove(r); }, new Vector2(100, 100), new Vector2(-100, 100), 1).setOnComplete(() =>
+            { controlHand.transform.position = r; touchNotifier.OnTouchMove.Invoke(r); }, new Vector2(100, 100), new Vector2(-100, 100), 1).setOnComplete(() =>
              {
 
                  LeanTween.value((Vector2 r) =>
-                { controlHand.transform.position = r; touchNotifier.OnTouchMove(r); }, new Vector2(-100, 100), new Vector2(100, 100), 1).setOnComplete(() =>
+                { controlHand.transform.position = r; touchNotifier.OnTouchMove.Invoke(r); }, new Vector2(-100, 100), new Vector2(100, 100), 1).setOnComplete(() =>
                {
-                   touchNotifier.OnTouchUp(new Vector2(100, 100));
+                   touchNotifier.OnTouchUp.Invoke(new Vector2(100, 100));
                    // The button unlocks only after both one-second drags finish.
                    spolightView.SetButtonEnabled(true);
                    controlHand.SetActive(false);

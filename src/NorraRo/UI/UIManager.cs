@@ -3,10 +3,8 @@ using BicUtil.SingletonBase;
 using BicUtil.UIFlow;
 using NorraRo.Data;
 using NorraRo.InGame;
-using FlowName = BicUtil.UIFlow.FlowName;
 using NorraRo.InGame.Aim;
 using UnityEngine.UI;
-using BicUtil.Pattern;
 
 namespace NorraRo.UI
 {

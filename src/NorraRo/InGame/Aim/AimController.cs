@@ -1,9 +1,9 @@
 using UnityEngine;
 using NorraRo.InGame.Ball;
 using NorraRo.Data;
-using DorteviaDB.Variable;
-using DorteviaUtil.MVCSystem;
-using DorteviaUtil.TouchNotifier;
+using BicDB.Variable;
+using BicUtil.MVCSystem;
+using BicUtil.TouchNotifier;
 using System.Collections;
 using System;
 

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using BicDB.Storage;
+using BicDB.Variable;
+
+namespace BicDB.Container
+{
+    /// <summary>
+    /// A string-keyed map whose values may be of any IDataBase kind.
+    /// </summary>
+    public interface IMutableDictionaryContainer : IDataBase, IDictionary<string, IDataBase>
+    {
+    }
+
+    /// <summary>
+    /// A list whose elements may be of any IDataBase kind.
+    /// </summary>
+    public interface IMutableListContainer : IDataBase, IList<IDataBase>
+    {
+    }
+
+    /// <summary>
+    /// Keeps its entries in the order added. Parsing fills the entries already there by key and
+    /// adds new ones for unknown keys (strings, numbers as floats, bools and nested objects).
+    /// </summary>
+    public class MutableDictionaryContainer : OrderedDictionary<string, IDataBase>, IMutableDictionaryContainer
+    {
+        public DataType Type => DataType.Dictionary;
+        public IVariable AsVariable => null;
+        public T As<T>() where T : class, IDataBase => this as T;
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((IMutableDictionaryContainer)this, ref _json);
+    }
+}

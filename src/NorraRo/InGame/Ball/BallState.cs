@@ -1,0 +1,9 @@
+namespace NorraRo.InGame.Ball
+{
+    public enum BallState
+    {
+        Wait,
+        Fast,
+        Slow
+    }
+}

@@ -98,11 +98,9 @@ namespace Example
                 output.WriteLine("no screen " + screen + "; screens: " + string.Join(", ", Scene.Screens.Keys) + ", spotlight");
                 return;
             }
-            bool shown = target.gameObject.activeInHierarchy;
-            if (shown && screen == "ingame" && Scene.InGameButtons.TryGetValue(button, out var buttonObject)) shown = buttonObject.activeInHierarchy;
-            if (!shown)
+            if (!target.gameObject.activeInHierarchy)
             {
-                output.WriteLine("not shown: " + screen + " " + button);
+                output.WriteLine("not shown: " + screen);
                 return;
             }
             var method = target.GetType().GetMethod("OnClickedButton");
@@ -133,7 +131,7 @@ namespace Example
         {
             var stage = GameService.GameTable?.Count > 0 ? GameService.GetCurrentStage() : null;
             output.WriteLine("state " + GameService.State.Current + Flow(GameService.State.FlowName) + ", aim " + GameService.AimState.Current + ", ball " + Scene.Ball.State.Current + ", time scale " + Time.timeScale);
-            output.WriteLine("screens: " + string.Join(", ", Scene.Screens.Where(s => s.Value.gameObject.activeInHierarchy).Select(s => s.Key))
+            output.WriteLine("screens: " + string.Join(", ", Scene.Screens.Where(s => s.Key != "quest" && s.Value.gameObject.activeInHierarchy).Select(s => s.Key))
                 + "; buttons: " + string.Join(", ", Scene.InGameButtons.Where(b => b.Value.activeInHierarchy).Select(b => b.Key)));
             output.WriteLine("score " + Scene.ScoreText.text + ", " + Scene.HighScoreText.text + ", gold " + Scene.GoldText.text + ", saved gold " + CommonService.Gold.AsInt + ", high score " + CommonService.HighScore.AsInt + ", sound " + Scene.SoundStateText.text);
             if (stage != null)

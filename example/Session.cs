@@ -149,8 +149,10 @@ namespace Example
             output.WriteLine("wall boxes " + boxes + ", gaps " + gaps + ", gold on table " + Enumerable.Range(0, Scene.GoldArea.transform.childCount).Count(i => Scene.GoldArea.transform.GetChild(i).gameObject.activeSelf));
             output.WriteLine("hands: " + string.Join("; ", HandDBManager.HandTable.Select(h => h.No.AsInt + " " + h.Name.AsString + " " + h.Price.AsInt + Owned(h.IsRetained.AsBool, h.IsSelected.AsBool))) + "; skin " + Scene.HandSkin.sprite?.name);
             output.WriteLine("tables: " + string.Join("; ", TableDBManager.Table.Select(t => t.No.AsInt + " " + t.Name.AsString + " " + t.Price.AsInt + Owned(t.IsRetained.AsBool, t.IsSelected.AsBool))) + "; skin " + Scene.TableSkin.sprite?.name);
-            output.WriteLine("language " + LocalizationManager.CurrentLanguage + ", spotlight " + (Scene.Spotlight.gameObject.activeInHierarchy ? "on" : "off")
-                + ", tutorial text " + Shown(Scene.DescriptionText) + ", mission text " + Shown(Scene.MissionText));
+            var masks = Scene.Spotlight.transform.Cast<Transform>().Where(t => t.name.StartsWith("Mask") && t.gameObject.activeSelf).Select(t => Vec(t.localPosition));
+            var questLines = Scene.MissionText.transform.parent.parent.Find("DescriptionLayer").Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name.Substring("QuestLine".Length));
+            output.WriteLine("language " + LocalizationManager.CurrentLanguage + ", spotlight " + (Scene.Spotlight.gameObject.activeInHierarchy ? "on" : "off") + " masks " + string.Join(" ", masks)
+                + ", tutorial text " + Shown(Scene.DescriptionText) + ", mission text " + Shown(Scene.MissionText) + ", quest lines " + string.Join(" ", questLines));
         }
 
         static string Owned(bool owned, bool selected) => selected ? " selected" : owned ? " owned" : "";

@@ -53,7 +53,6 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledDeltaTime = FrameTime;
-            Time.unscaledTime += FrameTime;
             Time.frameDeltaTime = FrameTime * Time.timeScale;
 
             foreach (var behaviour in Behaviours())
@@ -255,113 +254,57 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var state = new CoroutineState { Owner = owner, Routine = routine, MethodName = methodName, Handle = new Coroutine() };
-            state.Stack.Push(routine);
+            var state = new CoroutineState { Routine = routine, MethodName = methodName };
             owner.coroutines.Add(state);
             Advance(state);
-            return state.Handle;
+            return new Coroutine();
         }
 
+        /// <summary>Resumes what waits for the next frame (after Update) or for the end of this frame.</summary>
         static void ResumeCoroutines(bool endOfFrame)
         {
             foreach (var behaviour in Behaviours())
             {
                 foreach (var state in behaviour.coroutines.ToList())
                 {
-                    if (state.Done) continue;
-                    bool ready = endOfFrame
-                        ? state.Wait == CoroutineWait.EndOfFrame && state.ReadyFrame <= Time.frameCount
-                        : (state.Wait == CoroutineWait.NextFrame && state.ReadyFrame <= Time.frameCount)
-                          || (state.Wait == CoroutineWait.Seconds && Time.time >= state.Until)
-                          || (state.Wait == CoroutineWait.Other && state.Awaited.done);
-                    if (ready) Advance(state);
+                    if (!state.Done && state.WaitsForEndOfFrame == endOfFrame && state.ReadyFrame <= Time.frameCount) Advance(state);
                 }
                 behaviour.coroutines.RemoveAll(c => c.Done);
             }
         }
 
+        /// <summary>Runs the routine to its next yield: WaitForEndOfFrame, or anything else for the next frame.</summary>
         static void Advance(CoroutineState state)
         {
-            while (!state.Done)
+            try
             {
-                var routine = state.Stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = routine.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    moved = false;
-                    state.Stack.Clear();
-                }
-                if (!moved)
-                {
-                    if (state.Stack.Count > 0) state.Stack.Pop();
-                    if (state.Stack.Count == 0)
-                    {
-                        state.Done = true;
-                        state.Handle.done = true;
-                    }
-                    continue;
-                }
-                switch (routine.Current)
-                {
-                    case IEnumerator nested:
-                        state.Stack.Push(nested);
-                        continue;
-                    case WaitForEndOfFrame _:
-                        state.Wait = CoroutineWait.EndOfFrame;
-                        state.ReadyFrame = inEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
-                        return;
-                    case WaitForSeconds seconds:
-                        state.Wait = CoroutineWait.Seconds;
-                        state.Until = Time.time + seconds.seconds;
-                        return;
-                    case Coroutine other:
-                        state.Wait = CoroutineWait.Other;
-                        state.Awaited = other;
-                        return;
-                    default:
-                        state.Wait = CoroutineWait.NextFrame;
-                        state.ReadyFrame = Time.frameCount + 1;
-                        return;
-                }
+                state.Done = !state.Routine.MoveNext();
             }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                state.Done = true;
+            }
+            if (state.Done) return;
+            state.WaitsForEndOfFrame = state.Routine.Current is WaitForEndOfFrame;
+            state.ReadyFrame = state.WaitsForEndOfFrame && !inEndOfFrame ? Time.frameCount : Time.frameCount + 1;
         }
     }
 
-    internal enum CoroutineWait { NextFrame, EndOfFrame, Seconds, Other }
-
     internal sealed class CoroutineState
     {
-        public MonoBehaviour Owner;
         public IEnumerator Routine;
         public string MethodName;
-        public Coroutine Handle;
-        public readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
-        public CoroutineWait Wait;
+        public bool WaitsForEndOfFrame;
         public int ReadyFrame;
-        public float Until;
-        public Coroutine Awaited;
         public bool Done;
     }
 
     public class YieldInstruction { }
 
-    public sealed class Coroutine : YieldInstruction
-    {
-        internal bool done;
-    }
+    public sealed class Coroutine : YieldInstruction { }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
 
     public static class Time
     {
@@ -374,8 +317,6 @@ namespace UnityEngine
         /// <summary>Scaled seconds since the start; inside FixedUpdate the fixed step's time.</summary>
         public static float time => inFixedStep ? fixedTimeValue : scaledTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDeltaTime;
-        public static float fixedTime => fixedTimeValue;
-        public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedUnscaledDeltaTime => fixedDeltaTime;
@@ -390,7 +331,7 @@ namespace UnityEngine
         internal static void ResetAll()
         {
             scaledTime = fixedTimeValue = frameDeltaTime = 0;
-            unscaledTime = unscaledDeltaTime = 0;
+            unscaledDeltaTime = 0;
             frameCount = 0;
             scale = 1;
             inFixedStep = false;
@@ -413,7 +354,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { None, Escape }
 
     /// <summary>Only keys: the host presses one for the next frame.</summary>
     public static class Input
@@ -429,7 +370,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Output.WriteLine(message);
-        public static void LogWarning(object message) => Engine.Output.WriteLine("Warning: " + message);
         public static void LogError(object message) => Engine.Output.WriteLine("Error: " + message);
 
         public static void LogException(Exception exception)
@@ -480,7 +420,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(source.name);
             copy.layer = source.layer;
-            copy.tag = source.tag;
             if (!source.activeSelf) copy.SetActive(false);
             map[source] = copy;
             map[source.transform] = copy.transform;

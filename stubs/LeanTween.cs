@@ -14,9 +14,6 @@ public enum LeanTweenType
 
 public class LTDescr
 {
-    static int nextId;
-
-    internal readonly int id = ++nextId;
     internal GameObject target;
     internal float duration;
     internal float passed;
@@ -28,17 +25,9 @@ public class LTDescr
     internal Action init;
     internal Action onComplete;
 
-    public int uniqueId => id;
-
     public LTDescr setOnComplete(Action onComplete)
     {
         this.onComplete = onComplete;
-        return this;
-    }
-
-    public LTDescr setOnComplete(Action<object> onComplete, object param)
-    {
-        this.onComplete = () => onComplete(param);
         return this;
     }
 
@@ -50,7 +39,6 @@ public class LTDescr
 
     public LTDescr setEaseOutQuart() => setEase(LeanTweenType.easeOutQuart);
     public LTDescr setEaseInQuart() => setEase(LeanTweenType.easeInQuart);
-    public LTDescr setEaseInOutQuart() => setEase(LeanTweenType.easeInOutQuart);
     public LTDescr setEaseOutBack() => setEase(LeanTweenType.easeOutBack);
     public LTDescr setEaseInBack() => setEase(LeanTweenType.easeInBack);
 
@@ -162,9 +150,6 @@ public static class LeanTween
     public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time) =>
         Add(gameObject, time, null, t => callOnUpdate(from + (to - from) * t));
 
-    public static LTDescr value(GameObject gameObject, Action<Vector2> callOnUpdate, Vector2 from, Vector2 to, float time) =>
-        Add(gameObject, time, null, t => callOnUpdate(Vector2.LerpUnclamped(from, to, t)));
-
     public static LTDescr value(Action<Vector2> callOnUpdate, Vector2 from, Vector2 to, float time) =>
         Add(null, time, null, t => callOnUpdate(Vector2.LerpUnclamped(from, to, t)));
 
@@ -203,8 +188,6 @@ public static class LeanTween
             tweens.Remove(tween);
         }
     }
-
-    public static bool isTweening(GameObject gameObject) => tweens.Any(t => t.target == gameObject && !(t.target is null));
 
     static Color GetColor(GameObject gameObject)
     {

@@ -56,9 +56,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent);
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null);
         public static void Destroy(Object obj) => Engine.Destroy(obj);
-        public static void DontDestroyOnLoad(Object target) { }
 
         /// <summary>The first live component of type T on an active object, or null.</summary>
         public static T FindObjectOfType<T>() where T : Object
@@ -77,7 +75,6 @@ namespace UnityEngine
         bool isActive = true;
 
         public int layer;
-        public string tag = "Untagged";
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
 
@@ -89,14 +86,6 @@ namespace UnityEngine
             this.name = name;
             Engine.gameObjects.Add(this);
             transform = (Transform)AddComponent(typeof(RectTransform));
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var type in components)
-            {
-                if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
-            }
         }
 
         public bool activeSelf => isActive;
@@ -131,21 +120,7 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.isDestroyed);
-
         public T[] GetComponents<T>() => components.Where(c => !c.isDestroyed).OfType<T>().ToArray();
-
-        public T GetComponentInChildren<T>()
-        {
-            var own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (var child in transform.children)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
     }
 
     public class Component : Object
@@ -157,11 +132,8 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag => gameObject.tag;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     }
 
     public class Behaviour : Component
@@ -210,19 +182,11 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.Done);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var state in coroutines.Where(c => c.Routine == routine)) state.Done = true;
-            coroutines.RemoveAll(c => c.Done);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var state in coroutines) state.Done = true;
             coroutines.Clear();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -252,10 +216,8 @@ namespace UnityEngine
         }
 
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
-        public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
         public Quaternion rotation { get => localRotationValue; set => localRotationValue = value; }
         public Vector3 localEulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue.eulerAngles = value; }
-        public Vector3 eulerAngles { get => localRotationValue.eulerAngles; set => localRotationValue.eulerAngles = value; }
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
 
@@ -295,6 +257,5 @@ namespace UnityEngine
         public Vector2 sizeDelta { get => sizeDeltaValue; set => sizeDeltaValue = value; }
         public Vector2 pivot { get => pivotValue; set => pivotValue = value; }
         public Rect rect => new Rect(-pivotValue.x * sizeDeltaValue.x, -pivotValue.y * sizeDeltaValue.y, sizeDeltaValue.x, sizeDeltaValue.y);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = value; }
     }
 }

@@ -26,13 +26,11 @@ namespace UnityEngine
         [SerializeField] public Vector2 offset;
         /// <summary>How much of the sliding speed a contact turns into spin.</summary>
         [SerializeField] public float friction = 0.1f;
-
-        public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
     }
 
     public class BoxCollider2D : Collider2D
     {
-        [SerializeField] public Vector2 size = Vector2.one;
+        [SerializeField] public Vector2 size = new Vector2(1, 1);
 
         internal Vector2 Center => (Vector2)transform.position + new Vector2(offset.x * transform.localScale.x, offset.y * transform.localScale.y);
         internal Vector2 HalfSize => new Vector2(Mathf.Abs(size.x * transform.localScale.x) / 2, Mathf.Abs(size.y * transform.localScale.y) / 2);
@@ -65,9 +63,6 @@ namespace UnityEngine
         public Collider2D otherCollider;
         public Rigidbody2D rigidbody;
         public ContactPoint2D[] contacts;
-        public Vector2 relativeVelocity;
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
     public struct RaycastHit2D
@@ -75,11 +70,6 @@ namespace UnityEngine
         public Collider2D collider;
         public Vector2 point;
         public Vector2 normal;
-        public Vector2 centroid;
-        public float distance;
-        public float fraction;
-        public Transform transform => collider == null ? null : collider.transform;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -171,11 +161,11 @@ namespace UnityEngine
             if (touching.Add((body, box)))
             {
                 var contact = new ContactPoint2D { point = point, normal = normal, collider = box, otherCollider = circle };
-                Send(body.gameObject, "OnCollisionEnter2D", new Collision2D { collider = box, otherCollider = circle, contacts = new[] { contact }, relativeVelocity = velocity });
+                Send(body.gameObject, "OnCollisionEnter2D", new Collision2D { collider = box, otherCollider = circle, contacts = new[] { contact } });
                 contact.normal = -normal;
                 contact.collider = circle;
                 contact.otherCollider = box;
-                Send(box.gameObject, "OnCollisionEnter2D", new Collision2D { collider = circle, otherCollider = box, rigidbody = body, contacts = new[] { contact }, relativeVelocity = -velocity });
+                Send(box.gameObject, "OnCollisionEnter2D", new Collision2D { collider = circle, otherCollider = box, rigidbody = body, contacts = new[] { contact } });
             }
         }
 
@@ -207,7 +197,7 @@ namespace UnityEngine
                 Vector2 centre = origin + dir * t;
                 Vector2 point = box.ClosestPoint(centre);
                 Vector2 normal = (centre - point).magnitude > 1E-05f ? (centre - point).normalized : -dir;
-                best = new RaycastHit2D { collider = box, point = point, normal = normal, centroid = centre, distance = t, fraction = float.IsInfinity(distance) ? 0 : t / distance };
+                best = new RaycastHit2D { collider = box, point = point, normal = normal };
             }
             return best;
         }
@@ -251,7 +241,7 @@ namespace UnityEngine
                 float b = Vector2.Dot(m, dir), cc = m.sqrMagnitude - radius * radius;
                 float disc = b * b - cc;
                 if (disc < 0) continue;
-                float t = -b - Mathf.Sqrt(disc);
+                float t = -b - (float)Math.Sqrt(disc);
                 if (t >= 0 && (best < 0 || t < best)) best = t;
             }
             return best;

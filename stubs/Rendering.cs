@@ -23,7 +23,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect => new Rect(0, 0, texture.width, texture.height);
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
 
@@ -32,11 +31,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [SerializeField] bool rendererEnabled = true;
         [SerializeField] public string sortingLayerName = "Default";
         [SerializeField] public int sortingOrder;
-
-        public bool enabled { get => rendererEnabled; set => rendererEnabled = value; }
     }
 
     public class SpriteRenderer : Renderer
@@ -79,6 +75,5 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         [SerializeField] public float alpha = 1;
-        [SerializeField] public bool interactable = true;
     }
 }

@@ -32,7 +32,6 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         [SerializeField] Image targetImage;
-        [SerializeField] public bool interactable = true;
 
         /// <summary>The selectable that was selected last.</summary>
         public static Selectable selected { get; private set; }

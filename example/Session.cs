@@ -104,7 +104,7 @@ namespace Example
                 return;
             }
             var method = target.GetType().GetMethod("OnClickedButton");
-            Engine.Guard(() => method.Invoke(target, method.GetParameters().Length == 0 ? null : new object[] { button }));
+            Engine.Guard(() => method.Invoke(target, new object[] { button }));
         }
 
         void Cell(string shop, int row, string button)
@@ -131,9 +131,9 @@ namespace Example
         {
             var stage = GameService.GameTable?.Count > 0 ? GameService.GetCurrentStage() : null;
             output.WriteLine("state " + GameService.State.Current + Flow(GameService.State.FlowName) + ", aim " + GameService.AimState.Current + ", ball " + Scene.Ball.State.Current + ", time scale " + Time.timeScale);
-            output.WriteLine("screens: " + string.Join(", ", Scene.Screens.Where(s => s.Key != "quest" && s.Value.gameObject.activeInHierarchy).Select(s => s.Key))
+            output.WriteLine("screens: " + string.Join(", ", Scene.Screens.Where(s => s.Value.gameObject.activeInHierarchy).Select(s => s.Key))
                 + "; buttons: " + string.Join(", ", Scene.InGameButtons.Where(b => b.Value.activeInHierarchy).Select(b => b.Key)));
-            output.WriteLine("score " + Scene.ScoreText.text + ", " + Scene.HighScoreText.text + ", gold " + Scene.GoldText.text + ", saved gold " + CommonService.Gold.AsInt + ", high score " + CommonService.HighScore.AsInt + ", sound " + Scene.SoundStateText.text);
+            output.WriteLine("score " + Scene.ScoreText.text + ", " + Scene.HighScoreText.text + ", gold " + Scene.GoldText.text + ", saved gold " + CommonService.Gold.AsInt + ", high score " + CommonService.HighScore.AsInt + ", sound " + (Scene.SoundStateText.text == "" ? "-" : Scene.SoundStateText.text));
             if (stage != null)
             {
                 output.WriteLine("stage " + stage.No.AsInt + ", ball " + Vec(Scene.Ball.transform.localPosition) + " spin " + Scene.Ball.Model.AngularVelocity.AsFloat.ToString("0", CultureInfo.InvariantCulture) + ", aim angle " + stage.Aim.ShootAngle.AsFloat.ToString("0.#", CultureInfo.InvariantCulture));

@@ -46,6 +46,8 @@ namespace Tests
             Assert.Contains("hands: 1 Basic 0 owned; 2 Red Glove 100; 3 Blue Glove 300 selected; 4 Gold Glove 1000;", bought);
             Assert.Contains("skin Hands/Blue/Hand", bought);
             Assert.Contains("hands: 1 Basic 0 selected;", game.Do("cell hand 1 select", "cell hand 2 select", "show"));
+            // A hand without quest sides still gets a description that closes.
+            Assert.Contains("spotlight off", game.Do("cell hand 1 quest", "run 1", "click spotlight", "run 1", "show"));
             string quest = game.Do("cell hand 3 quest", "run 1", "show");
             Assert.Contains("spotlight on masks , tutorial text -, mission text -, quest lines Right Left", quest);
             Assert.Contains("screens: ingame, tableshop", game.Do("click spotlight", "run 1", "click handshop tableShop", "run 1", "show"));

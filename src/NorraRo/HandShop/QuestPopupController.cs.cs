@@ -128,13 +128,13 @@ namespace NorraRo.HandShop
                 for (int i = 0; i < _hand.GoldLineQuest.Count; i++)
                 {
                     enabledQuestLine(_hand.GoldLineQuest[i].AsEnum);
-                    spolightView.SetButtonEnabled(true);
-                    spolightView.OnClickedButtonActions = delegate
-                    {
-                        discriptionLayer.SetActive(false);
-                        close();
-                    };
                 }
+                spolightView.SetButtonEnabled(true);
+                spolightView.OnClickedButtonActions = delegate
+                {
+                    discriptionLayer.SetActive(false);
+                    close();
+                };
 
             });
 

@@ -10,6 +10,16 @@ namespace Tests
         static float X(dynamic transform) => (float)transform.localPosition.x;
         static float Y(dynamic transform) => (float)transform.localPosition.y;
 
+        /// <summary>Seed 1: a cleared first stage raises one right cover, then a shot right fails through a gap.</summary>
+        static string RaiseAWallThenFail(GameRun game)
+        {
+            game.StartGame();
+            game.AimAt(36);
+            game.Do("click ingame shoot", "run 8");
+            game.AimAt(0);
+            return game.Do("click ingame shoot", "run 5");
+        }
+
         [Fact]
         public void TitleLoadsTheSaveAndSlidesTheWallsIn()
         {
@@ -108,11 +118,7 @@ namespace Tests
         public void FailingThroughAGapThrowsGoldAndReportsScores()
         {
             var game = new GameRun();
-            game.StartGame();
-            game.AimAt(36);
-            game.Do("click ingame shoot", "run 8");
-            game.AimAt(0);
-            string output = game.Do("click ingame shoot", "run 5", "show");
+            string output = RaiseAWallThenFail(game) + game.Do("show");
             Assert.Contains("[state] FailStage (failFlow)", output);
             Assert.Contains("AudioSource coinSound plays\n[state] GameOver", output);
             Assert.Contains("GPGS ReportScore LEADERBOARD_ID_STAGE 1", output);
@@ -155,11 +161,7 @@ namespace Tests
         public void RetryTakesTheGoldRewindsAndReplaysTheLastStage()
         {
             var game = new GameRun();
-            game.StartGame();
-            game.AimAt(36);
-            game.Do("click ingame shoot", "run 8");
-            game.AimAt(0);
-            game.Do("click ingame shoot", "run 5");
+            RaiseAWallThenFail(game);
             string output = game.Do("click ingame retry", "run 5", "show");
             Assert.Contains("[state] TakeGold (retryFlow)\n[state] Rewind (retryFlow)\n[state] ReadyGame (retryGame)\n[state] ReadyStage", output);
             Assert.Contains("saved gold 10", output);

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static TextWriter Output = Console.Out;
 
         public static bool SceneLoaded { get; private set; }
-        public static int ExceptionCount { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
@@ -245,8 +244,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void CountException() => ExceptionCount++;
-
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             if (!owner.gameObject.activeInHierarchy)
@@ -374,7 +371,6 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Engine.CountException();
             Engine.Output.WriteLine("Exception: " + exception.GetType().Name + ": " + exception.Message);
             Engine.Output.WriteLine(exception.StackTrace);
         }
@@ -442,7 +438,7 @@ namespace UnityEngine
             {
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized) continue;
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute))) continue;
                     if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) continue;
                     if (IsSerializable(field.FieldType)) yield return field;
                 }
@@ -456,7 +452,7 @@ namespace UnityEngine
             if (type.IsArray) return type.GetArrayRank() == 1 && IsSerializable(type.GetElementType());
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(type.GetGenericArguments()[0]);
             if (typeof(Delegate).IsAssignableFrom(type) || type.IsInterface || type.IsAbstract) return false;
-            return type.Attributes.HasFlag(TypeAttributes.Serializable) && !(type.Namespace ?? string.Empty).StartsWith("System");
+            return type.IsDefined(typeof(SerializableAttribute), false) && !(type.Namespace ?? string.Empty).StartsWith("System");
         }
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 public enum LeanTweenType
 {
-    notUsed, linear, easeOutQuart, easeInQuart, easeInOutQuart, easeInBack, easeOutBack, easeInOutBack
+    linear, easeOutQuart, easeInQuart, easeInOutQuart, easeInBack, easeOutBack, easeInOutBack
 }
 
 public class LTDescr

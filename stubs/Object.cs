@@ -15,8 +15,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -77,8 +76,6 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
-
-        public GameObject() : this("New Game Object") { }
 
         /// <summary>Every object gets a RectTransform, so UI and scene objects are alike.</summary>
         public GameObject(string name)
@@ -191,7 +188,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 

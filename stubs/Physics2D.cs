@@ -16,7 +16,6 @@ namespace UnityEngine
         [SerializeField] public float angularVelocity;
         [SerializeField] public float drag;
         [SerializeField] public float angularDrag = 0.05f;
-        [SerializeField] public bool isKinematic;
 
         public Vector2 position { get => transform.position; set => transform.position = value; }
     }
@@ -52,16 +51,10 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point;
-        public Vector2 normal;
-        public Collider2D collider;
-        public Collider2D otherCollider;
     }
 
     public class Collision2D
     {
-        public Collider2D collider;
-        public Collider2D otherCollider;
-        public Rigidbody2D rigidbody;
         public ContactPoint2D[] contacts;
     }
 
@@ -89,7 +82,7 @@ namespace UnityEngine
         {
             foreach (var body in Engine.components.OfType<Rigidbody2D>().ToList())
             {
-                if (body.isDestroyed || body.isKinematic || !body.gameObject.activeInHierarchy) continue;
+                if (body.isDestroyed || !body.gameObject.activeInHierarchy) continue;
                 var circle = body.GetComponent<CircleCollider2D>();
                 if (circle == null || !circle.enabled) continue;
                 body.velocity *= 1f / (1f + dt * body.drag);
@@ -109,9 +102,8 @@ namespace UnityEngine
                 foreach (var pair in touching.Where(p => p.body == body && !touchedNow.Contains(p.box)).ToList())
                 {
                     touching.Remove(pair);
-                    var collision = new Collision2D { collider = pair.box, otherCollider = circle, contacts = new ContactPoint2D[0] };
-                    Send(body.gameObject, "OnCollisionExit2D", collision);
-                    Send(pair.box.gameObject, "OnCollisionExit2D", new Collision2D { collider = circle, otherCollider = pair.box, rigidbody = body, contacts = new ContactPoint2D[0] });
+                    Send(body.gameObject, "OnCollisionExit2D", new Collision2D { contacts = new ContactPoint2D[0] });
+                    Send(pair.box.gameObject, "OnCollisionExit2D", new Collision2D { contacts = new ContactPoint2D[0] });
                 }
             }
         }
@@ -160,12 +152,9 @@ namespace UnityEngine
             }
             if (touching.Add((body, box)))
             {
-                var contact = new ContactPoint2D { point = point, normal = normal, collider = box, otherCollider = circle };
-                Send(body.gameObject, "OnCollisionEnter2D", new Collision2D { collider = box, otherCollider = circle, contacts = new[] { contact } });
-                contact.normal = -normal;
-                contact.collider = circle;
-                contact.otherCollider = box;
-                Send(box.gameObject, "OnCollisionEnter2D", new Collision2D { collider = circle, otherCollider = box, rigidbody = body, contacts = new[] { contact } });
+                var contact = new ContactPoint2D { point = point };
+                Send(body.gameObject, "OnCollisionEnter2D", new Collision2D { contacts = new[] { contact } });
+                Send(box.gameObject, "OnCollisionEnter2D", new Collision2D { contacts = new[] { contact } });
             }
         }
 

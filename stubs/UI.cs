@@ -33,25 +33,16 @@ namespace UnityEngine.UI
     {
         [SerializeField] Image targetImage;
 
-        /// <summary>The selectable that was selected last.</summary>
-        public static Selectable selected { get; private set; }
-
         public Image image
         {
             get => targetImage != null ? targetImage : GetComponent<Image>();
             set => targetImage = value;
         }
 
-        public void Select() => selected = this;
+        public void Select() { }
     }
 
-    public class Button : Selectable
-    {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent { }
-
-        [SerializeField] public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class Dropdown : Selectable
     {

@@ -12,9 +12,6 @@ using Xunit;
 
 namespace Tests
 {
-    [CollectionDefinition("Engine", DisableParallelization = true)]
-    public class EngineCollection { }
-
     public class StateMachineTests
     {
         enum S { A, B, C }
@@ -96,7 +93,6 @@ namespace Tests
         public void Enable() => Log.Add(name + " enabled");
     }
 
-    [Collection("Engine")]
     public class UIFlowTests
     {
         readonly FlowTestUI a, b, c;
@@ -195,7 +191,6 @@ namespace Tests
         public void ReadyUsing() => Using++;
     }
 
-    [Collection("Engine")]
     public class ObjectPullerTests
     {
         [Fact]

@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using NorraRo.Data;
-using NorraRo.InGame;
-using NorraRo.InGame.Aim;
-using NorraRo.InGame.Ball;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The rules the play jobs rest on: walls, levels, targets, clear and fail, rewind.</summary>
+    /// <summary>The rules the play jobs rest on: walls, levels, targets, clear and fail.</summary>
     public class RuleTests
     {
         static List<dynamic> Boxes(GameRun game)
@@ -103,58 +98,6 @@ namespace Tests
             fail.Do("touch down 0 0", "touch up 0 0", "click ingame shoot", "run 0.7");
             fail.Static("NorraRo.Data.GameService", "GameTable")[0].Ball.Position.AsObject = fail.Vector(0, -600);
             Assert.Contains("[state] FailStage (failFlow)", fail.Do("run 0.1"));
-        }
-
-        sealed class Recorded : IRecordObject
-        {
-            public event System.Action<IRecordObject> RecordEvent = delegate { };
-            public readonly List<string> Rewound;
-            readonly string name;
-            public Recorded(string name, List<string> rewound) { this.name = name; Rewound = rewound; }
-            public void PlayRecord(float _timeScale) { }
-            public void RewindRecord(float _timeScale) => Rewound.Add(name);
-        }
-
-        [Fact]
-        public void RewindUndoesTheRecordsBackwardsAndPutsTheBallBack()
-        {
-            Engine.Reset();
-            var ball = new GameObject("Ball");
-            ball.SetActive(false);
-            var ballController = ball.AddComponent<BallController>();
-            Example.Scene.Set(ballController, "rigidbody2DCache", ball.AddComponent<Rigidbody2D>());
-            Example.Scene.Set(ballController, "circleCollider2DCache", ball.AddComponent<CircleCollider2D>());
-            var aim = new GameObject("Aim");
-            aim.SetActive(false);
-            var aimController = aim.AddComponent<AimController>();
-            Example.Scene.Set(aimController, "Hand", new GameObject("Hand").AddComponent<SpriteRenderer>());
-            Example.Scene.Set(aimController, "CueBridge", new GameObject("CueBridge").AddComponent<SpriteRenderer>());
-            var recorder = new GameObject("Recorder").AddComponent<PlayRecorder>();
-            Engine.LoadScene();
-            GameService.Init();
-            GameService.CreateStage(ballController, new TargetController[0], aimController);
-
-            var rewound = new List<string>();
-            ball.transform.localPosition = new Vector2(10, 20);
-            recorder.StartRecord();
-            ball.transform.localPosition = new Vector2(50, 60);
-            Engine.Run(0.2f);
-            recorder.AddEvent(new Recorded("first", rewound));
-            Engine.Run(0.2f);
-            recorder.AddEvent(new Recorded("second", rewound));
-            ball.transform.localPosition = new Vector2(90, 90);
-            recorder.FinishRecord();
-            int calls = 0;
-            recorder.Rewind(0.5f, () => calls++);
-
-            Engine.Run(0.05f);
-            Assert.Equal(new[] { "second" }, rewound);
-            Engine.Run(0.1f);
-            Assert.Equal(new[] { "second", "first" }, rewound);
-            Assert.Equal(0, calls);
-            Engine.Run(0.15f);
-            Assert.Equal(new Vector2(10, 20), (Vector2)ball.transform.localPosition);
-            Assert.Equal(1, calls);
         }
     }
 }

@@ -16,17 +16,24 @@ namespace BicUtil.MVCSystem
     /// </summary>
     public class ModelBinder<TController>
     {
+        #region privateField
         private readonly List<Action> unbinders = new List<Action>();
+        #endregion privateField
 
+        #region serviceAccessor
         public TController Controller { get; set; }
+        #endregion serviceAccessor
 
+        #region publicMethod
         /// <summary>_action runs on every change of _variable, and at once when _callNow.</summary>
         public void BindModelToController(IVariable _variable, Action<IVariable, string> _action, bool _callNow = true)
         {
             _variable.OnChangedValueActions += _action;
             unbinders.Add(() => _variable.OnChangedValueActions -= _action);
             if (_callNow)
+            {
                 _action(_variable, string.Empty);
+            }
         }
 
         public void BindModelToController(VectorVariable _variable, Action<VectorVariable, string> _action, bool _callNow = true)
@@ -34,7 +41,9 @@ namespace BicUtil.MVCSystem
             _variable.OnChangedValueActions += _action;
             unbinders.Add(() => _variable.OnChangedValueActions -= _action);
             if (_callNow)
+            {
                 _action(_variable, string.Empty);
+            }
         }
 
         /// <summary>The virtual value reads through _getter and writes through _setter.</summary>
@@ -69,8 +78,11 @@ namespace BicUtil.MVCSystem
         public void ClearBinding()
         {
             foreach (var unbind in unbinders)
+            {
                 unbind();
+            }
             unbinders.Clear();
         }
+        #endregion publicMethod
     }
 }

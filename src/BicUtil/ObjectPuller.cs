@@ -16,10 +16,13 @@ namespace BicUtil.ObjectPuller
     /// </summary>
     public class ObjectPuller : MonoBehaviour
     {
+        #region privateField
         private readonly Stack<IPullingObject> pool = new Stack<IPullingObject>();
         private Func<IPullingObject> create;
         private Action<IPullingObject> onPulled;
+        #endregion privateField
 
+        #region publicMethod
         public void Init(Func<IPullingObject> _create, Action<IPullingObject> _onPulled)
         {
             create = _create;
@@ -39,5 +42,6 @@ namespace BicUtil.ObjectPuller
             onPulled?.Invoke(_obj);
             pool.Push(_obj);
         }
+        #endregion publicMethod
     }
 }

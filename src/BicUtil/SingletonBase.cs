@@ -15,9 +15,13 @@ namespace BicUtil.SingletonBase
             get
             {
                 if (instance == null)
+                {
                     instance = FindObjectOfType<T>();
+                }
                 if (instance == null)
+                {
                     instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                }
                 return instance;
             }
         }

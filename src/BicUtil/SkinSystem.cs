@@ -12,40 +12,44 @@ namespace BicUtil.SkinSystem
         public static Skin Get(string _name)
         {
             if (!skins.TryGetValue(_name, out var skin))
-                skins[_name] = skin = new Skin(_name);
+            {
+                skins[_name] = skin = new Skin();
+            }
             return skin;
         }
     }
 
     /// <summary>
-    /// A named set of sprites ("Hand", "Table") read from Resources under Name + "s/" +
+    /// A named set of sprites ("Hand", "Table") read from Resources under its name + "s/" +
     /// ResourceName, e.g. Tables/Basic/.
     /// </summary>
     public class Skin
     {
+        #region privateField
         private readonly List<SkinBase> parts = new List<SkinBase>();
+        #endregion privateField
 
-        public string Name { get; }
+        #region serviceAccessor
         public string ResourceName { get; private set; }
+        #endregion serviceAccessor
 
-        public Skin(string _name)
-        {
-            Name = _name;
-        }
-
+        #region publicMethod
         /// <summary>Points the skin at a resource and shows it on every part of the skin.</summary>
         public void Load(string _resourceName)
         {
             ResourceName = _resourceName;
             parts.RemoveAll(_part => _part == null);
             foreach (var part in parts.ToArray())
+            {
                 part.Apply();
+            }
         }
 
         internal void Register(SkinBase _part)
         {
             parts.Add(_part);
         }
+        #endregion publicMethod
     }
 
     /// <summary>
@@ -54,15 +58,20 @@ namespace BicUtil.SkinSystem
     /// </summary>
     public class SkinBase : MonoBehaviour
     {
+        #region inspector
         [SerializeField] private string skinName;
         [SerializeField] private string partsName;
+        #endregion inspector
 
+        #region MonoBehaviourMethods
         private void Awake()
         {
             SkinManager.Get(skinName).Register(this);
             Apply();
         }
+        #endregion MonoBehaviourMethods
 
+        #region publicMethod
         public void SetPartsName(string _partsName)
         {
             partsName = _partsName;
@@ -73,14 +82,21 @@ namespace BicUtil.SkinSystem
         {
             var skin = SkinManager.Get(skinName);
             if (string.IsNullOrEmpty(skin.ResourceName) || string.IsNullOrEmpty(partsName))
+            {
                 return;
+            }
             var sprite = Resources.Load<Sprite>(skinName + "s/" + skin.ResourceName + "/" + partsName);
             var spriteRenderer = GetComponent<SpriteRenderer>();
             if (spriteRenderer != null)
+            {
                 spriteRenderer.sprite = sprite;
+            }
             var image = GetComponent<Image>();
             if (image != null)
+            {
                 image.sprite = sprite;
+            }
         }
+        #endregion publicMethod
     }
 }

@@ -10,6 +10,7 @@ namespace BicUtil.StateMachine
     /// </summary>
     public class StateMachine<T>
     {
+        #region innerClass
         private class Handler
         {
             public Action Action;
@@ -22,16 +23,22 @@ namespace BicUtil.StateMachine
             public T Next;
             public string FlowName;
         }
+        #endregion innerClass
 
+        #region privateField
         private readonly Dictionary<T, List<Handler>> handlers = new Dictionary<T, List<Handler>>();
         private readonly Dictionary<string, Wait> waits = new Dictionary<string, Wait>();
         private readonly HashSet<string> finishedTriggers = new HashSet<string>();
+        #endregion privateField
 
+        #region serviceAccessor
         public T Current { get; private set; }
         public T Last { get; private set; }
         /// <summary>The flow of the WaitAndLoad that loaded Current; null when loaded directly.</summary>
         public string FlowName { get; private set; }
+        #endregion serviceAccessor
 
+        #region publicMethod
         public void Load(T _state)
         {
             load(_state, null);
@@ -40,7 +47,9 @@ namespace BicUtil.StateMachine
         public void SetOnChangedStateTo(T _state, Action _handler, int _order = 0)
         {
             if (!handlers.TryGetValue(_state, out var list))
+            {
                 handlers[_state] = list = new List<Handler>();
+            }
             int index = list.FindIndex(_item => _item.Order > _order);
             list.Insert(index < 0 ? list.Count : index, new Handler { Action = _handler, Order = _order });
         }
@@ -48,10 +57,14 @@ namespace BicUtil.StateMachine
         public void RemoveOnChangedStateTo(T _state, Action _handler)
         {
             if (!handlers.TryGetValue(_state, out var list))
+            {
                 return;
+            }
             var found = list.Find(_item => _item.Action == _handler);
             if (found == null)
+            {
                 return;
+            }
             found.IsRemoved = true;
             list.Remove(found);
         }
@@ -59,24 +72,34 @@ namespace BicUtil.StateMachine
         public void WaitAndLoad(string _trigger, T _next, string _flowName = null)
         {
             if (finishedTriggers.Remove(_trigger))
+            {
                 load(_next, _flowName);
+            }
             else
+            {
                 waits[_trigger] = new Wait { Next = _next, FlowName = _flowName };
+            }
         }
 
         public void Finish(string _trigger)
         {
             if (waits.TryGetValue(_trigger, out var wait))
+            {
                 load(wait.Next, wait.FlowName);
+            }
             else
+            {
                 finishedTriggers.Add(_trigger);
+            }
         }
 
         public void RemoveAllFinishedTrigger()
         {
             finishedTriggers.Clear();
         }
+        #endregion publicMethod
 
+        #region privateFunction
         /// <summary>
         /// Handlers run from a snapshot: one removed meanwhile is skipped, and if one loads another
         /// state the rest of this state's handlers still run.
@@ -88,12 +111,17 @@ namespace BicUtil.StateMachine
             Current = _state;
             FlowName = _flowName;
             if (!handlers.TryGetValue(_state, out var list))
+            {
                 return;
+            }
             foreach (var handler in list.ToArray())
             {
                 if (!handler.IsRemoved)
+                {
                     handler.Action();
+                }
             }
         }
+        #endregion privateFunction
     }
 }

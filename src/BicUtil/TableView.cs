@@ -12,25 +12,46 @@ namespace BicUtil.TableView
     /// </summary>
     public class TableView : MonoBehaviour
     {
+        #region inspector
         [SerializeField] private GameObject cellPrefab;
         [SerializeField] private Transform content;
         [SerializeField] private float cellHeight;
         [SerializeField] private float viewHeight;
+        #endregion inspector
 
+        #region privateField
         private IEnumerable<IRecordContainer> source;
         private readonly List<TableViewCell> cells = new List<TableViewCell>();
+        #endregion privateField
 
+        #region Event
         /// <summary>Run by a cell's OnClickedButton(name) with the cell's row.</summary>
         public Dictionary<string, Action<IRecordContainer>> OnClickedActions = new Dictionary<string, Action<IRecordContainer>>();
+        #endregion Event
 
+        #region serviceAccessor
         public float scrollDistance
         {
-            get { return content.localPosition.y; }
-            set { content.localPosition = new Vector3(content.localPosition.x, value, content.localPosition.z); }
+            get
+            {
+                return content.localPosition.y;
+            }
+            set
+            {
+                content.localPosition = new Vector3(content.localPosition.x, value, content.localPosition.z);
+            }
         }
 
-        public float scrollableDistance => Mathf.Max(0, cells.Count * cellHeight - viewHeight);
+        public float scrollableDistance
+        {
+            get
+            {
+                return Mathf.Max(0, cells.Count * cellHeight - viewHeight);
+            }
+        }
+        #endregion serviceAccessor
 
+        #region publicMethod
         /// <summary>Takes the table and shows its rows at once.</summary>
         public void SetDBSource<T>(ITableContainer<T> _table) where T : class, IRecordContainer
         {
@@ -48,7 +69,9 @@ namespace BicUtil.TableView
             }
             cells.Clear();
             if (source == null)
+            {
                 return;
+            }
             foreach (var row in source)
             {
                 var cellObject = Instantiate(cellPrefab, content);
@@ -59,6 +82,7 @@ namespace BicUtil.TableView
                 cell.Bind(this, row);
             }
         }
+        #endregion publicMethod
     }
 
     /// <summary>
@@ -67,11 +91,16 @@ namespace BicUtil.TableView
     /// </summary>
     public class TableViewCell : MonoBehaviour
     {
+        #region Event
         public UnityEvent<IRecordContainer, string> OnSetData = new UnityEvent<IRecordContainer, string>();
+        #endregion Event
 
+        #region privateField
         private TableView tableView;
         private IRecordContainer row;
+        #endregion privateField
 
+        #region publicMethod
         public void OnClickedButton(string _name)
         {
             tableView.OnClickedActions[_name](row);
@@ -88,12 +117,17 @@ namespace BicUtil.TableView
         internal void Unbind()
         {
             if (row != null)
+            {
                 row.OnChangedValueActions -= setView;
+            }
         }
+        #endregion publicMethod
 
+        #region privateFunction
         private void setView(IRecordContainer _row, string _message)
         {
             OnSetData.Invoke(_row, _message);
         }
+        #endregion privateFunction
     }
 }

@@ -29,10 +29,35 @@ namespace BicDB.Container
             OnClearedValueActions?.Invoke();
         }
 
-        public DataType Type => DataType.List;
-        public IVariable AsVariable => null;
-        public TResult As<TResult>() where TResult : class, IDataBase => this as TResult;
-        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
-        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((IListContainer<T>)this, ref _json);
+        public DataType Type
+        {
+            get
+            {
+                return DataType.List;
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public TResult As<TResult>() where TResult : class, IDataBase
+        {
+            return this as TResult;
+        }
+
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
+        {
+            _parser.BuildVariable(this, ref _json, ref _counter);
+        }
+
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter)
+        {
+            _formatter.BuildFormattedString((IListContainer<T>)this, ref _json);
+        }
     }
 }

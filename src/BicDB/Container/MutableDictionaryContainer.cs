@@ -19,15 +19,40 @@ namespace BicDB.Container
     }
 
     /// <summary>
-    /// Keeps its entries in the order added. Parsing fills the entries already there by key and
-    /// adds new ones for unknown keys (strings, numbers as floats, bools and nested objects).
+    /// Keeps its entries in the order added. It is written out as an object, but not read back:
+    /// parsing skips its value and leaves the entries as they are.
     /// </summary>
     public class MutableDictionaryContainer : OrderedDictionary<string, IDataBase>, IMutableDictionaryContainer
     {
-        public DataType Type => DataType.Dictionary;
-        public IVariable AsVariable => null;
-        public T As<T>() where T : class, IDataBase => this as T;
-        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
-        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((IMutableDictionaryContainer)this, ref _json);
+        public DataType Type
+        {
+            get
+            {
+                return DataType.Dictionary;
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public T As<T>() where T : class, IDataBase
+        {
+            return this as T;
+        }
+
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
+        {
+            _parser.SkipValue(ref _json, ref _counter);
+        }
+
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter)
+        {
+            _formatter.BuildFormattedString((IMutableDictionaryContainer)this, ref _json);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using BicDB.Storage;
 using BicDB.Variable;
 
 namespace BicDB.Container
@@ -36,11 +37,6 @@ namespace BicDB.Container
         MutableDictionaryContainer Header { get; }
         MutableDictionaryContainer Property { get; }
     }
-}
-
-namespace BicDB.Container
-{
-    using BicDB.Storage;
 
     /// <summary>
     /// Columns keep the order they were added in; that is also the order they are saved in.
@@ -50,8 +46,15 @@ namespace BicDB.Container
         public IRecordContainerParent Parent { get; set; }
         public Action<IRecordContainer, string> OnChangedValueActions { get; set; }
 
-        public void NotifyChanged(string _message = "") => OnChangedValueActions?.Invoke(this, _message);
-        public void AddManagedColumn(string _key, IDataBase _value) => Add(_key, _value);
+        public void NotifyChanged(string _message = "")
+        {
+            OnChangedValueActions?.Invoke(this, _message);
+        }
+
+        public void AddManagedColumn(string _key, IDataBase _value)
+        {
+            Add(_key, _value);
+        }
 
         /// <summary>
         /// Columns are matched by name; those missing on either side are left alone.
@@ -67,12 +70,40 @@ namespace BicDB.Container
         /// <summary>
         /// Removes the record's own listeners; the columns keep theirs.
         /// </summary>
-        public void ClearNotifyAndBinding() => OnChangedValueActions = null;
+        public void ClearNotifyAndBinding()
+        {
+            OnChangedValueActions = null;
+        }
 
-        public DataType Type => DataType.Record;
-        public IVariable AsVariable => null;
-        public T As<T>() where T : class, IDataBase => this as T;
-        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
-        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((IRecordContainer)this, ref _json);
+        public DataType Type
+        {
+            get
+            {
+                return DataType.Record;
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public T As<T>() where T : class, IDataBase
+        {
+            return this as T;
+        }
+
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
+        {
+            _parser.BuildVariable(this, ref _json, ref _counter);
+        }
+
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter)
+        {
+            _formatter.BuildFormattedString((IRecordContainer)this, ref _json);
+        }
     }
 }

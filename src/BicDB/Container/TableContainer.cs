@@ -55,26 +55,75 @@ namespace BicDB.Container
         {
             T[] items = this.ToArray();
             base.ClearItems();
-            foreach (T item in items) detach(item);
+            foreach (T item in items)
+            {
+                detach(item);
+            }
         }
 
         void detach(T _item)
         {
-            if (_item.Parent == this) _item.Parent = null;
+            if (_item.Parent == this)
+            {
+                _item.Parent = null;
+            }
             OnRemovedRowActions?.Invoke(_item);
         }
 
-        public void SetStorage(ITableStorage _storage) => storage = _storage;
-        public void Save(Action<Result> _callback = null, object _parameter = null) => getStorage().Save(this, _callback, _parameter);
-        public void Load(Action<Result> _callback = null, object _parameter = null) => getStorage().Load(this, _callback, _parameter);
-        public void Pull(Action<Result> _callback = null, object _parameter = null) => getStorage().Pull(this, _callback, _parameter);
+        public void SetStorage(ITableStorage _storage)
+        {
+            storage = _storage;
+        }
 
-        ITableStorage getStorage() => storage ?? throw new InvalidOperationException("table '" + Name + "' has no storage; call SetStorage first");
+        public void Save(Action<Result> _callback = null, object _parameter = null)
+        {
+            getStorage().Save(this, _callback, _parameter);
+        }
 
-        public DataType Type => DataType.Table;
-        public IVariable AsVariable => null;
-        public TResult As<TResult>() where TResult : class, IDataBase => this as TResult;
-        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
-        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((ITableContainer<T>)this, ref _json);
+        public void Load(Action<Result> _callback = null, object _parameter = null)
+        {
+            getStorage().Load(this, _callback, _parameter);
+        }
+
+        public void Pull(Action<Result> _callback = null, object _parameter = null)
+        {
+            getStorage().Pull(this, _callback, _parameter);
+        }
+
+        ITableStorage getStorage()
+        {
+            return storage ?? throw new InvalidOperationException("table '" + Name + "' has no storage; call SetStorage first");
+        }
+
+        public DataType Type
+        {
+            get
+            {
+                return DataType.Table;
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public TResult As<TResult>() where TResult : class, IDataBase
+        {
+            return this as TResult;
+        }
+
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
+        {
+            _parser.BuildVariable(this, ref _json, ref _counter);
+        }
+
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter)
+        {
+            _formatter.BuildFormattedString((ITableContainer<T>)this, ref _json);
+        }
     }
 }

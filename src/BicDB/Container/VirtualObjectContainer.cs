@@ -12,15 +12,24 @@ namespace BicDB.Container
     {
         public event Action<IObjectContainer<T>, string> OnChangedValueActions;
 
-        public VirtualObjectContainer() { }
-        public VirtualObjectContainer(Func<T> _getter) { Getter = _getter; }
+        public VirtualObjectContainer()
+        {
+        }
+
+        public VirtualObjectContainer(Func<T> _getter)
+        {
+            Getter = _getter;
+        }
 
         public Func<T> Getter { get; set; }
         public Action<T> Setter { get; set; }
 
         public T AsObject
         {
-            get => Getter != null ? Getter() : default;
+            get
+            {
+                return Getter != null ? Getter() : default;
+            }
             set
             {
                 Setter?.Invoke(value);
@@ -28,13 +37,45 @@ namespace BicDB.Container
             }
         }
 
-        public void NotifyChanged(string _message = "") => OnChangedValueActions?.Invoke(this, _message);
-        public void ClearNotifyAndBinding() => OnChangedValueActions = null;
+        public void NotifyChanged(string _message = "")
+        {
+            OnChangedValueActions?.Invoke(this, _message);
+        }
 
-        public DataType Type => DataType.Object;
-        public IVariable AsVariable => null;
-        public TResult As<TResult>() where TResult : class, IDataBase => this as TResult;
-        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.SkipValue(ref _json, ref _counter);
-        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _json += "null";
+        public void ClearNotifyAndBinding()
+        {
+            OnChangedValueActions = null;
+        }
+
+        public DataType Type
+        {
+            get
+            {
+                return DataType.Object;
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public TResult As<TResult>() where TResult : class, IDataBase
+        {
+            return this as TResult;
+        }
+
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
+        {
+            _parser.SkipValue(ref _json, ref _counter);
+        }
+
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter)
+        {
+            _json += "null";
+        }
     }
 }

@@ -17,12 +17,18 @@ namespace BicDB.Storage
         static readonly FileStorage instance = new FileStorage();
         byte[] key = SHA256.HashData(Array.Empty<byte>());
 
-        public static FileStorage GetInstance() => instance;
+        public static FileStorage GetInstance()
+        {
+            return instance;
+        }
 
         /// <summary>
         /// Files saved under one key can only be loaded under the same key.
         /// </summary>
-        public void SetEncryptKey(string _key) => key = SHA256.HashData(Encoding.UTF8.GetBytes(_key ?? string.Empty));
+        public void SetEncryptKey(string _key)
+        {
+            key = SHA256.HashData(Encoding.UTF8.GetBytes(_key ?? string.Empty));
+        }
 
         public void Save<T>(ITableContainer<T> _table, Action<Result> _callback = null, object _parameter = null) where T : IRecordContainer, new()
         {
@@ -55,7 +61,10 @@ namespace BicDB.Storage
                 try
                 {
                     byte[] data = File.ReadAllBytes(path);
-                    if (data.Length < 16) throw new CryptographicException("file too short");
+                    if (data.Length < 16)
+                    {
+                        throw new CryptographicException("file too short");
+                    }
                     using (Aes aes = Aes.Create())
                     {
                         aes.Key = key;
@@ -67,16 +76,20 @@ namespace BicDB.Storage
                 catch (Exception _exception) when (_exception is CryptographicException || _exception is FormatException || _exception is ArgumentException)
                 {
                     _table.Clear();
-                    result = new Result(false, "can't read " + path + ": " + _exception.Message);
+                    result = new Result(false);
                 }
             }
             _callback?.Invoke(result);
         }
 
         public void Pull<T>(ITableContainer<T> _table, Action<Result> _callback = null, object _parameter = null) where T : IRecordContainer, new()
-            => Load(_table, _callback, _parameter);
+        {
+            Load(_table, _callback, _parameter);
+        }
 
         static string getPath<T>(ITableContainer<T> _table) where T : IRecordContainer
-            => Path.Combine(Application.persistentDataPath, _table.Name + ".bicdb");
+        {
+            return Path.Combine(Application.persistentDataPath, _table.Name + ".bicdb");
+        }
     }
 }

@@ -23,13 +23,11 @@ namespace BicDB.Storage
 
     public class Result
     {
-        public Result(bool _isSuccess, string _message = "")
+        public Result(bool _isSuccess)
         {
             IsSuccess = _isSuccess;
-            Message = _message;
         }
 
         public bool IsSuccess { get; }
-        public string Message { get; }
     }
 }

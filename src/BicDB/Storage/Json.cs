@@ -26,32 +26,71 @@ namespace BicDB.Storage
         /// _option is not used by this formatter.
         /// </summary>
         public void BuildFormattedString<T>(ITableContainer<T> _table, ref string _json, IMutableDictionaryContainer _option = null)
-            where T : IRecordContainer, new() => appendArray(_table, ref _json);
+            where T : IRecordContainer, new()
+        {
+            appendArray(_table, ref _json);
+        }
 
         public void BuildFormattedString<T>(IDataStoreContainer<T> _table, ref string _json, IMutableDictionaryContainer _option = null)
-            where T : IRecordContainer, new() => appendObject(_table, ref _json);
+            where T : IRecordContainer, new()
+        {
+            appendObject(_table, ref _json);
+        }
 
-        public void BuildFormattedString(IMutableListContainer _list, ref string _json) => appendArray(_list, ref _json);
-        public void BuildFormattedString<T>(IListContainer<T> _list, ref string _json) where T : IDataBase, new() => appendArray(_list, ref _json);
-        public void BuildFormattedString(IMutableDictionaryContainer _dictionary, ref string _json) => appendObject(_dictionary, ref _json);
-        public void BuildFormattedString<T>(IDictionaryContainer<T> _dictionary, ref string _json) where T : IDataBase, new() => appendObject(_dictionary, ref _json);
-        public void BuildFormattedString(IRecordContainer _model, ref string _json) => appendObject(_model, ref _json);
+        public void BuildFormattedString(IMutableListContainer _list, ref string _json)
+        {
+            appendArray(_list, ref _json);
+        }
+
+        public void BuildFormattedString<T>(IListContainer<T> _list, ref string _json) where T : IDataBase, new()
+        {
+            appendArray(_list, ref _json);
+        }
+
+        public void BuildFormattedString(IMutableDictionaryContainer _dictionary, ref string _json)
+        {
+            appendObject(_dictionary, ref _json);
+        }
+
+        public void BuildFormattedString<T>(IDictionaryContainer<T> _dictionary, ref string _json) where T : IDataBase, new()
+        {
+            appendObject(_dictionary, ref _json);
+        }
+
+        public void BuildFormattedString(IRecordContainer _model, ref string _json)
+        {
+            appendObject(_model, ref _json);
+        }
 
         public void BuildFormattedString(IVariable _variable, ref string _json)
         {
             switch (_variable.Type)
             {
-                case DataType.Int: _json += _variable.AsInt.ToString(CultureInfo.InvariantCulture); break;
-                case DataType.Float: _json += _variable.AsFloat.ToString(CultureInfo.InvariantCulture); break;
-                case DataType.Bool: _json += _variable.AsBool ? "true" : "false"; break;
-                default: _json += quote(_variable.AsString); break;
+                case DataType.Int:
+                    _json += _variable.AsInt.ToString(CultureInfo.InvariantCulture);
+                    break;
+                case DataType.Float:
+                    _json += _variable.AsFloat.ToString(CultureInfo.InvariantCulture);
+                    break;
+                case DataType.Bool:
+                    _json += _variable.AsBool ? "true" : "false";
+                    break;
+                default:
+                    _json += quote(_variable.AsString);
+                    break;
             }
         }
 
         public void BuildFormattedString(IDataBase _variable, ref string _json)
         {
-            if (_variable == null) _json += "null";
-            else _variable.BuildFormattedString(ref _json, this);
+            if (_variable == null)
+            {
+                _json += "null";
+            }
+            else
+            {
+                _variable.BuildFormattedString(ref _json, this);
+            }
         }
 
         void appendArray<T>(IEnumerable<T> _items, ref string _json) where T : IDataBase
@@ -82,13 +121,25 @@ namespace BicDB.Storage
 
         static string quote(string _text)
         {
-            if (_text == null) return "null";
+            if (_text == null)
+            {
+                return "null";
+            }
             var result = new StringBuilder("\"");
             foreach (char c in _text)
             {
-                if (c == '"' || c == '\\') result.Append('\\').Append(c);
-                else if (c < ' ') result.Append("\\u").Append(((int)c).ToString("x4"));
-                else result.Append(c);
+                if (c == '"' || c == '\\')
+                {
+                    result.Append('\\').Append(c);
+                }
+                else if (c < ' ')
+                {
+                    result.Append("\\u").Append(((int)c).ToString("x4"));
+                }
+                else
+                {
+                    result.Append(c);
+                }
             }
             return result.Append('"').ToString();
         }
@@ -112,7 +163,10 @@ namespace BicDB.Storage
                 return;
             }
             string literal = readLiteral(_json, ref _counter);
-            if (literal != "null") _variable.AsString = literal;
+            if (literal != "null")
+            {
+                _variable.AsString = literal;
+            }
         }
 
         public void BuildVariable(IRecordContainer _record, ref string _json, ref int _counter)
@@ -121,31 +175,25 @@ namespace BicDB.Storage
             while (next(_json, ref _counter, '}'))
             {
                 string key = readKey(_json, ref _counter);
-                if (_record.TryGetValue(key, out IDataBase column) && column != null) column.BuildVariable(ref _json, ref _counter, this);
-                else SkipValue(ref _json, ref _counter);
+                if (_record.TryGetValue(key, out IDataBase column) && column != null)
+                {
+                    column.BuildVariable(ref _json, ref _counter, this);
+                }
+                else
+                {
+                    SkipValue(ref _json, ref _counter);
+                }
             }
         }
 
         public void BuildVariable<T>(IListContainer<T> _list, ref string _json, ref int _counter) where T : IDataBase, new()
-            => readArray(_list, ref _json, ref _counter);
+        {
+            readArray(_list, ref _json, ref _counter);
+        }
 
         public void BuildVariable<T>(ITableContainer<T> _table, ref string _json, ref int _counter) where T : IRecordContainer, new()
-            => readArray(_table, ref _json, ref _counter);
-
-        public void BuildVariable(IMutableDictionaryContainer _dictionary, ref string _json, ref int _counter)
         {
-            expect(_json, ref _counter, '{');
-            while (next(_json, ref _counter, '}'))
-            {
-                string key = readKey(_json, ref _counter);
-                if (!_dictionary.TryGetValue(key, out IDataBase value) || value == null)
-                {
-                    value = createFor(peek(_json, ref _counter));
-                    if (value != null) _dictionary[key] = value;
-                }
-                if (value != null) value.BuildVariable(ref _json, ref _counter, this);
-                else SkipValue(ref _json, ref _counter);
-            }
+            readArray(_table, ref _json, ref _counter);
         }
 
         public void SkipValue(ref string _json, ref int _counter)
@@ -161,7 +209,10 @@ namespace BicDB.Storage
                 _counter++;
                 while (next(_json, ref _counter, close))
                 {
-                    if (close == '}') readKey(_json, ref _counter);
+                    if (close == '}')
+                    {
+                        readKey(_json, ref _counter);
+                    }
                     SkipValue(ref _json, ref _counter);
                 }
             }
@@ -183,27 +234,24 @@ namespace BicDB.Storage
             }
         }
 
-        static IDataBase createFor(char _first) => _first switch
-        {
-            '"' => new StringVariable(),
-            '{' => new MutableDictionaryContainer(),
-            't' or 'f' => new BoolVariable(),
-            '-' or (>= '0' and <= '9') => new FloatVariable(),
-            _ => null
-        };
-
         /// <summary>
         /// Skips white space and gives the next character without taking it ('\0' at the end).
         /// </summary>
         static char peek(string _json, ref int _counter)
         {
-            while (_counter < _json.Length && char.IsWhiteSpace(_json[_counter])) _counter++;
+            while (_counter < _json.Length && char.IsWhiteSpace(_json[_counter]))
+            {
+                _counter++;
+            }
             return _counter < _json.Length ? _json[_counter] : '\0';
         }
 
         static void expect(string _json, ref int _counter, char _expected)
         {
-            if (peek(_json, ref _counter) != _expected) throw new FormatException("'" + _expected + "' expected at " + _counter);
+            if (peek(_json, ref _counter) != _expected)
+            {
+                throw new FormatException("'" + _expected + "' expected at " + _counter);
+            }
             _counter++;
         }
 
@@ -212,8 +260,14 @@ namespace BicDB.Storage
         /// </summary>
         static bool next(string _json, ref int _counter, char _close)
         {
-            if (peek(_json, ref _counter) == ',') _counter++;
-            if (peek(_json, ref _counter) != _close) return true;
+            if (peek(_json, ref _counter) == ',')
+            {
+                _counter++;
+            }
+            if (peek(_json, ref _counter) != _close)
+            {
+                return true;
+            }
             _counter++;
             return false;
         }
@@ -231,9 +285,15 @@ namespace BicDB.Storage
             var text = new StringBuilder();
             while (true)
             {
-                if (_counter >= _json.Length) throw new FormatException("unterminated string");
+                if (_counter >= _json.Length)
+                {
+                    throw new FormatException("unterminated string");
+                }
                 char c = _json[_counter++];
-                if (c == '"') return text.ToString();
+                if (c == '"')
+                {
+                    return text.ToString();
+                }
                 if (c != '\\' || _counter >= _json.Length)
                 {
                     text.Append(c);
@@ -242,17 +302,32 @@ namespace BicDB.Storage
                 c = _json[_counter++];
                 switch (c)
                 {
-                    case 'n': text.Append('\n'); break;
-                    case 'r': text.Append('\r'); break;
-                    case 't': text.Append('\t'); break;
-                    case 'b': text.Append('\b'); break;
-                    case 'f': text.Append('\f'); break;
+                    case 'n':
+                        text.Append('\n');
+                        break;
+                    case 'r':
+                        text.Append('\r');
+                        break;
+                    case 't':
+                        text.Append('\t');
+                        break;
+                    case 'b':
+                        text.Append('\b');
+                        break;
+                    case 'f':
+                        text.Append('\f');
+                        break;
                     case 'u':
-                        if (_counter + 4 > _json.Length) throw new FormatException("bad \\u escape");
+                        if (_counter + 4 > _json.Length)
+                        {
+                            throw new FormatException("bad \\u escape");
+                        }
                         text.Append((char)int.Parse(_json.AsSpan(_counter, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
                         _counter += 4;
                         break;
-                    default: text.Append(c); break;
+                    default:
+                        text.Append(c);
+                        break;
                 }
             }
         }
@@ -260,8 +335,14 @@ namespace BicDB.Storage
         static string readLiteral(string _json, ref int _counter)
         {
             int start = _counter;
-            while (_counter < _json.Length && ",:[]{}\"".IndexOf(_json[_counter]) < 0 && !char.IsWhiteSpace(_json[_counter])) _counter++;
-            if (_counter == start) throw new FormatException("value expected at " + start);
+            while (_counter < _json.Length && ",:[]{}\"".IndexOf(_json[_counter]) < 0 && !char.IsWhiteSpace(_json[_counter]))
+            {
+                _counter++;
+            }
+            if (_counter == start)
+            {
+                throw new FormatException("value expected at " + start);
+            }
             return _json.Substring(start, _counter - start);
         }
     }

@@ -34,7 +34,7 @@ namespace BicDB.Storage
             _table.Clear();
             if (data == null)
             {
-                _callback?.Invoke(new Result(false, "no scriptable data at '" + path + "'"));
+                _callback?.Invoke(new Result(false));
                 return;
             }
             foreach (T record in data.Records)
@@ -46,10 +46,14 @@ namespace BicDB.Storage
         }
 
         public void Pull<T>(ITableContainer<T> _table, Action<Result> _callback = null, object _parameter = null) where T : IRecordContainer, new()
-            => Load(_table, _callback, _parameter);
+        {
+            Load(_table, _callback, _parameter);
+        }
 
         public void Save<T>(ITableContainer<T> _table, Action<Result> _callback = null, object _parameter = null) where T : IRecordContainer, new()
-            => _callback?.Invoke(new Result(false, "ScriptableStorage is read-only"));
+        {
+            _callback?.Invoke(new Result(false));
+        }
     }
 
     /// <summary>

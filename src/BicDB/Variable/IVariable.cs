@@ -18,10 +18,6 @@ namespace BicDB.Variable
         event Action<IVariable, string> OnChangedValueActions;
 
         void NotifyChanged(string _message = "");
-        /// <summary>
-        /// Lets one variable's change notify another: a.OnChangedValueActions += b.NotifyChanged.
-        /// </summary>
-        void NotifyChanged(IVariable _variable, string _message);
     }
 
     public delegate void OnChangedElementDelegator<TKey, TValue>(TKey _key, TValue _value);
@@ -39,7 +35,6 @@ namespace BicDB.Variable
         void BuildVariable(IRecordContainer _record, ref string _json, ref int _counter);
         void BuildVariable<T>(IListContainer<T> _list, ref string _json, ref int _counter) where T : IDataBase, new();
         void BuildVariable<T>(ITableContainer<T> _table, ref string _json, ref int _counter) where T : IRecordContainer, new();
-        void BuildVariable(IMutableDictionaryContainer _dictionary, ref string _json, ref int _counter);
         void SkipValue(ref string _json, ref int _counter);
     }
 
@@ -49,49 +44,100 @@ namespace BicDB.Variable
     /// </summary>
     static class ValueConverter
     {
-        public static int ToInt(object _value) => _value switch
+        public static int ToInt(object _value)
         {
-            int i => i,
-            float f => (int)f,
-            bool b => b ? 1 : 0,
-            Enum e => Convert.ToInt32(e),
-            string s => int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : (int)ToFloat(s),
-            _ => 0
-        };
+            switch (_value)
+            {
+                case int i:
+                    return i;
+                case float f:
+                    return (int)f;
+                case bool b:
+                    return b ? 1 : 0;
+                case Enum e:
+                    return Convert.ToInt32(e);
+                case string s:
+                    return int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out int parsed) ? parsed : (int)ToFloat(s);
+                default:
+                    return 0;
+            }
+        }
 
-        public static float ToFloat(object _value) => _value switch
+        public static float ToFloat(object _value)
         {
-            float f => f,
-            string s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : (bool.TryParse(s, out bool b) && b ? 1 : 0),
-            _ => ToInt(_value)
-        };
+            switch (_value)
+            {
+                case float f:
+                    return f;
+                case string s:
+                    return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float parsed) ? parsed : (bool.TryParse(s, out bool b) && b ? 1 : 0);
+                default:
+                    return ToInt(_value);
+            }
+        }
 
-        public static bool ToBool(object _value) => _value switch
+        public static bool ToBool(object _value)
         {
-            bool b => b,
-            string s => bool.TryParse(s, out bool b) ? b : ToFloat(s) != 0,
-            _ => ToFloat(_value) != 0
-        };
+            switch (_value)
+            {
+                case bool b:
+                    return b;
+                case string s:
+                    return bool.TryParse(s, out bool parsed) ? parsed : ToFloat(s) != 0;
+                default:
+                    return ToFloat(_value) != 0;
+            }
+        }
 
-        public static string ToText(object _value) => Convert.ToString(_value, CultureInfo.InvariantCulture);
+        public static string ToText(object _value)
+        {
+            return Convert.ToString(_value, CultureInfo.InvariantCulture);
+        }
 
         public static T To<T>(object _value)
         {
             Type type = typeof(T);
-            if (type == typeof(int)) return (T)(object)ToInt(_value);
-            if (type == typeof(float)) return (T)(object)ToFloat(_value);
-            if (type == typeof(bool)) return (T)(object)ToBool(_value);
-            if (type == typeof(string)) return (T)(object)ToText(_value);
-            if (type.IsEnum) return (T)(_value is string s ? Enum.Parse(type, s, true) : Enum.ToObject(type, ToInt(_value)));
+            if (type == typeof(int))
+            {
+                return (T)(object)ToInt(_value);
+            }
+            if (type == typeof(float))
+            {
+                return (T)(object)ToFloat(_value);
+            }
+            if (type == typeof(bool))
+            {
+                return (T)(object)ToBool(_value);
+            }
+            if (type == typeof(string))
+            {
+                return (T)(object)ToText(_value);
+            }
+            if (type.IsEnum)
+            {
+                return (T)(_value is string s ? Enum.Parse(type, s, true) : Enum.ToObject(type, ToInt(_value)));
+            }
             return (T)_value;
         }
 
         public static DataType TypeOf(Type _type)
         {
-            if (_type == typeof(int)) return DataType.Int;
-            if (_type == typeof(float)) return DataType.Float;
-            if (_type == typeof(string)) return DataType.String;
-            if (_type == typeof(bool)) return DataType.Bool;
+            if (_type == typeof(int))
+            {
+                return DataType.Int;
+            }
+            if (_type == typeof(float))
+            {
+                return DataType.Float;
+            }
+            if (_type == typeof(string))
+            {
+                return DataType.String;
+            }
+            if (_type == typeof(bool))
+            {
+                return DataType.Bool;
+            }
             return _type.IsEnum ? DataType.Enum : DataType.Object;
         }
     }

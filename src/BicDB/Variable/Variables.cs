@@ -16,10 +16,53 @@ namespace BicDB.Variable
         protected abstract T Get();
         protected abstract void Set(T _value);
 
-        public int AsInt { get => ValueConverter.ToInt(Get()); set => Assign(ValueConverter.To<T>(value)); }
-        public float AsFloat { get => ValueConverter.ToFloat(Get()); set => Assign(ValueConverter.To<T>(value)); }
-        public string AsString { get => ValueConverter.ToText(Get()); set => Assign(ValueConverter.To<T>(value)); }
-        public bool AsBool { get => ValueConverter.ToBool(Get()); set => Assign(ValueConverter.To<T>(value)); }
+        public int AsInt
+        {
+            get
+            {
+                return ValueConverter.ToInt(Get());
+            }
+            set
+            {
+                Assign(ValueConverter.To<T>(value));
+            }
+        }
+
+        public float AsFloat
+        {
+            get
+            {
+                return ValueConverter.ToFloat(Get());
+            }
+            set
+            {
+                Assign(ValueConverter.To<T>(value));
+            }
+        }
+
+        public string AsString
+        {
+            get
+            {
+                return ValueConverter.ToText(Get());
+            }
+            set
+            {
+                Assign(ValueConverter.To<T>(value));
+            }
+        }
+
+        public bool AsBool
+        {
+            get
+            {
+                return ValueConverter.ToBool(Get());
+            }
+            set
+            {
+                Assign(ValueConverter.To<T>(value));
+            }
+        }
 
         protected void Assign(T _value)
         {
@@ -27,52 +70,142 @@ namespace BicDB.Variable
             NotifyChanged();
         }
 
-        public void NotifyChanged(string _message = "") => OnChangedValueActions?.Invoke(this, _message);
-        public void NotifyChanged(IVariable _variable, string _message) => NotifyChanged(_message);
-        public void ClearNotifyAndBinding() => OnChangedValueActions = null;
+        public void NotifyChanged(string _message = "")
+        {
+            OnChangedValueActions?.Invoke(this, _message);
+        }
 
-        public DataType Type => ValueConverter.TypeOf(typeof(T));
-        public IVariable AsVariable => this;
-        public TResult As<TResult>() where TResult : class, IDataBase => this as TResult;
-        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser) => _parser.BuildVariable(this, ref _json, ref _counter);
-        public void BuildFormattedString(ref string _json, IStringFormatter _formatter) => _formatter.BuildFormattedString((IVariable)this, ref _json);
-        public override string ToString() => AsString;
+        /// <summary>
+        /// Lets one variable's change notify another: a.OnChangedValueActions += b.NotifyChanged.
+        /// </summary>
+        public void NotifyChanged(IVariable _variable, string _message)
+        {
+            NotifyChanged(_message);
+        }
+
+        public void ClearNotifyAndBinding()
+        {
+            OnChangedValueActions = null;
+        }
+
+        public DataType Type
+        {
+            get
+            {
+                return ValueConverter.TypeOf(typeof(T));
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return this;
+            }
+        }
+
+        public TResult As<TResult>() where TResult : class, IDataBase
+        {
+            return this as TResult;
+        }
+
+        public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
+        {
+            _parser.BuildVariable(this, ref _json, ref _counter);
+        }
+
+        public void BuildFormattedString(ref string _json, IStringFormatter _formatter)
+        {
+            _formatter.BuildFormattedString((IVariable)this, ref _json);
+        }
     }
 
     public class IntVariable : VariableBase<int>
     {
         int data;
-        public IntVariable() { }
-        public IntVariable(int _value) { data = _value; }
-        protected override int Get() => data;
-        protected override void Set(int _value) => data = _value;
+
+        public IntVariable(int _value)
+        {
+            data = _value;
+        }
+
+        protected override int Get()
+        {
+            return data;
+        }
+
+        protected override void Set(int _value)
+        {
+            data = _value;
+        }
     }
 
     public class FloatVariable : VariableBase<float>
     {
         float data;
-        public FloatVariable() { }
-        public FloatVariable(float _value) { data = _value; }
-        protected override float Get() => data;
-        protected override void Set(float _value) => data = _value;
+
+        public FloatVariable()
+        {
+        }
+
+        public FloatVariable(float _value)
+        {
+            data = _value;
+        }
+
+        protected override float Get()
+        {
+            return data;
+        }
+
+        protected override void Set(float _value)
+        {
+            data = _value;
+        }
     }
 
     public class StringVariable : VariableBase<string>
     {
         string data = string.Empty;
-        public StringVariable() { }
-        public StringVariable(string _value) { data = _value; }
-        protected override string Get() => data;
-        protected override void Set(string _value) => data = _value;
+
+        public StringVariable()
+        {
+        }
+
+        public StringVariable(string _value)
+        {
+            data = _value;
+        }
+
+        protected override string Get()
+        {
+            return data;
+        }
+
+        protected override void Set(string _value)
+        {
+            data = _value;
+        }
     }
 
     public class BoolVariable : VariableBase<bool>
     {
         bool data;
-        public BoolVariable() { }
-        public BoolVariable(bool _value) { data = _value; }
-        protected override bool Get() => data;
-        protected override void Set(bool _value) => data = _value;
+
+        public BoolVariable(bool _value)
+        {
+            data = _value;
+        }
+
+        protected override bool Get()
+        {
+            return data;
+        }
+
+        protected override void Set(bool _value)
+        {
+            data = _value;
+        }
     }
 
     /// <summary>
@@ -82,10 +215,21 @@ namespace BicDB.Variable
     {
         readonly int mask = RandomNumberGenerator.GetInt32(1, int.MaxValue);
         int masked;
-        public EncryptedIntVariable() : this(0) { }
-        public EncryptedIntVariable(int _value) { masked = _value ^ mask; }
-        protected override int Get() => masked ^ mask;
-        protected override void Set(int _value) => masked = _value ^ mask;
+
+        public EncryptedIntVariable(int _value)
+        {
+            masked = _value ^ mask;
+        }
+
+        protected override int Get()
+        {
+            return masked ^ mask;
+        }
+
+        protected override void Set(int _value)
+        {
+            masked = _value ^ mask;
+        }
     }
 
     /// <summary>
@@ -94,11 +238,37 @@ namespace BicDB.Variable
     public class EnumVariable<T> : VariableBase<T> where T : struct, Enum
     {
         T data;
-        public EnumVariable() { }
-        public EnumVariable(T _value) { data = _value; }
-        public T AsEnum { get => data; set => Assign(value); }
-        protected override T Get() => data;
-        protected override void Set(T _value) => data = _value;
+
+        public EnumVariable()
+        {
+        }
+
+        public EnumVariable(T _value)
+        {
+            data = _value;
+        }
+
+        public T AsEnum
+        {
+            get
+            {
+                return data;
+            }
+            set
+            {
+                Assign(value);
+            }
+        }
+
+        protected override T Get()
+        {
+            return data;
+        }
+
+        protected override void Set(T _value)
+        {
+            data = _value;
+        }
     }
 
     /// <summary>
@@ -108,34 +278,65 @@ namespace BicDB.Variable
     {
         public Func<T> Getter { get; set; }
         public Action<T> Setter { get; set; }
-        protected VirtualVariable() { }
-        protected VirtualVariable(Func<T> _getter) { Getter = _getter; }
-        protected override T Get() => Getter != null ? Getter() : default;
-        protected override void Set(T _value) => Setter?.Invoke(_value);
+
+        protected VirtualVariable()
+        {
+        }
+
+        protected VirtualVariable(Func<T> _getter)
+        {
+            Getter = _getter;
+        }
+
+        protected override T Get()
+        {
+            return Getter != null ? Getter() : default;
+        }
+
+        protected override void Set(T _value)
+        {
+            Setter?.Invoke(_value);
+        }
     }
 
     public class VirtualIntVariable : VirtualVariable<int>
     {
-        public VirtualIntVariable() { }
-        public VirtualIntVariable(Func<int> _getter) : base(_getter) { }
+        public VirtualIntVariable()
+        {
+        }
     }
 
     public class VirtualFloatVariable : VirtualVariable<float>
     {
-        public VirtualFloatVariable() { }
-        public VirtualFloatVariable(Func<float> _getter) : base(_getter) { }
+        public VirtualFloatVariable()
+        {
+        }
+
+        public VirtualFloatVariable(Func<float> _getter) : base(_getter)
+        {
+        }
     }
 
     public class VirtualStringVariable : VirtualVariable<string>
     {
-        public VirtualStringVariable() { }
-        public VirtualStringVariable(Func<string> _getter) : base(_getter) { }
+        public VirtualStringVariable()
+        {
+        }
+
+        public VirtualStringVariable(Func<string> _getter) : base(_getter)
+        {
+        }
     }
 
     public class VirtualBoolVariable : VirtualVariable<bool>
     {
-        public VirtualBoolVariable() { }
-        public VirtualBoolVariable(Func<bool> _getter) : base(_getter) { }
+        public VirtualBoolVariable()
+        {
+        }
+
+        public VirtualBoolVariable(Func<bool> _getter) : base(_getter)
+        {
+        }
     }
 
     /// <summary>
@@ -148,12 +349,21 @@ namespace BicDB.Variable
 
         public event Action<VectorVariable, string> OnChangedValueActions;
 
-        public VectorVariable() { }
-        public VectorVariable(float _x, float _y) { data = new Vector2(_x, _y); }
+        public VectorVariable()
+        {
+        }
+
+        public VectorVariable(float _x, float _y)
+        {
+            data = new Vector2(_x, _y);
+        }
 
         public Vector2 AsVector
         {
-            get => data;
+            get
+            {
+                return data;
+            }
             set
             {
                 data = value;
@@ -161,18 +371,45 @@ namespace BicDB.Variable
             }
         }
 
-        public void NotifyChanged(string _message = "") => OnChangedValueActions?.Invoke(this, _message);
-        public void ClearNotifyAndBinding() => OnChangedValueActions = null;
+        public void NotifyChanged(string _message = "")
+        {
+            OnChangedValueActions?.Invoke(this, _message);
+        }
 
-        public DataType Type => DataType.Object;
-        public IVariable AsVariable => null;
-        public T As<T>() where T : class, IDataBase => this as T;
+        public void ClearNotifyAndBinding()
+        {
+            OnChangedValueActions = null;
+        }
+
+        public DataType Type
+        {
+            get
+            {
+                return DataType.Object;
+            }
+        }
+
+        public IVariable AsVariable
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public T As<T>() where T : class, IDataBase
+        {
+            return this as T;
+        }
 
         public void BuildVariable(ref string _json, ref int _counter, IStringParser _parser)
         {
             var xy = new ListContainer<FloatVariable>();
             _parser.BuildVariable(xy, ref _json, ref _counter);
-            if (xy.Count != 2) throw new FormatException("a vector needs two numbers");
+            if (xy.Count != 2)
+            {
+                throw new FormatException("a vector needs two numbers");
+            }
             AsVector = new Vector2(xy[0].AsFloat, xy[1].AsFloat);
         }
 

@@ -12,6 +12,7 @@ namespace NorraRo.InGame
     /// </summary>
     public class PlayRecorder : MonoBehaviour
     {
+        #region privateField
         private List<RecordInfo> records = new List<RecordInfo>();
         private bool isRecording;
         private float startTime;
@@ -21,7 +22,9 @@ namespace NorraRo.InGame
         private float rewindTime;
         private float rewindSpeed;
         private Action rewindCallback;
+        #endregion privateField
 
+        #region MonoBehaviourMethods
         private void FixedUpdate()
         {
             if (isRecording)
@@ -49,7 +52,9 @@ namespace NorraRo.InGame
                 rewindCallback();
             }
         }
+        #endregion MonoBehaviourMethods
 
+        #region publicMethod
         public void StartRecord()
         {
             startTime = Time.time;
@@ -86,7 +91,9 @@ namespace NorraRo.InGame
             rewindTime = rewindIndex >= 0 ? records[rewindIndex].Time : 0;
             isRewinding = true;
         }
+        #endregion publicMethod
 
+        #region privateFunction
         private void recordBall()
         {
             BallModel ball = GameService.GetCurrentStage().Ball;
@@ -109,5 +116,6 @@ namespace NorraRo.InGame
                 recordObject.RewindRecord(rewindSpeed);
             }
         }
+        #endregion privateFunction
     }
 }

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BicUtil.TableView;
 using I2.Loc;
 using NorraRo;
@@ -74,6 +76,7 @@ namespace Example
                         Scene.LanguageButton.ApplyLanguage();
                         output.WriteLine("language " + LocalizationManager.CurrentLanguage);
                         break;
+                    case "dropdown": PickLanguage(int.Parse(words[1])); break;
                     case "show": Show(); break;
                     case "quit": quit = true; break;
                     default: output.WriteLine("unknown command: " + words[0]); break;
@@ -81,7 +84,7 @@ namespace Example
             }
             catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
             {
-                output.WriteLine("usage: run SECONDS | click SCREEN BUTTON | cell hand|table ROW BUTTON | touch down|move|up X Y | back | language NAME | show | quit");
+                output.WriteLine("usage: run SECONDS | click SCREEN BUTTON | cell hand|table ROW BUTTON | touch down|move|up X Y | back | language NAME | dropdown OPTION | show | quit");
             }
         }
 
@@ -103,8 +106,33 @@ namespace Example
                 output.WriteLine("not shown: " + screen);
                 return;
             }
+            if (button == null) throw new FormatException();
+            var actions = (Dictionary<string, Action>)target.GetType().GetField("OnClickedButtonActions", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+            if (!actions.ContainsKey(button))
+            {
+                output.WriteLine("no button " + button + " on " + screen + "; buttons: " + string.Join(", ", actions.Keys));
+                return;
+            }
+            if (screen == "ingame" && !Scene.InGameButtons[button].activeInHierarchy)
+            {
+                output.WriteLine("not shown: " + screen + " " + button);
+                return;
+            }
             var method = target.GetType().GetMethod("OnClickedButton");
             Engine.Guard(() => method.Invoke(target, new object[] { button }));
+        }
+
+        /// <summary>Picks option N of the language dropdown, as a user picks it on screen.</summary>
+        void PickLanguage(int option)
+        {
+            var dropdown = Scene.LanguageDropdown;
+            if (option < 0 || option >= dropdown.options.Count)
+            {
+                output.WriteLine("no option " + option + "; options: " + Options());
+                return;
+            }
+            dropdown.value = option;
+            output.WriteLine("language " + LocalizationManager.CurrentLanguage);
         }
 
         void Cell(string shop, int row, string button)
@@ -138,6 +166,8 @@ namespace Example
             {
                 output.WriteLine("stage " + stage.No.AsInt + ", ball " + Vec(Scene.Ball.transform.localPosition) + " spin " + Scene.Ball.Model.AngularVelocity.AsFloat.ToString("0", CultureInfo.InvariantCulture) + ", aim angle " + stage.Aim.ShootAngle.AsFloat.ToString("0.#", CultureInfo.InvariantCulture));
             }
+            output.WriteLine("guide line " + (Scene.TouchGuide.gameObject.activeInHierarchy ? Vec(Scene.TouchGuide.GetPosition(0)) + " to " + Vec(Scene.TouchGuide.GetPosition(1)) + ", ball guide " + Vec(Scene.BallGuide.transform.localPosition) : "-"));
+            output.WriteLine("way line: " + string.Join(" ", Enumerable.Range(0, Scene.WayLine.positionCount).Select(i => Vec(Scene.WayLine.GetPosition(i)))));
             output.WriteLine("targets: " + string.Join("; ", Scene.Targets.Select(t => (t.gameObject.activeSelf && t.GetComponent<BoxCollider2D>().enabled ? "on " : "off ") + Vec(t.transform.localPosition) + " size " + t.transform.localScale.x)));
             foreach (WallPositionType side in new[] { WallPositionType.Bottom, WallPositionType.Top, WallPositionType.Left, WallPositionType.Right })
             {
@@ -149,12 +179,13 @@ namespace Example
             output.WriteLine("wall boxes " + boxes + ", gaps " + gaps + ", gold on table " + Enumerable.Range(0, Scene.GoldArea.transform.childCount).Count(i => Scene.GoldArea.transform.GetChild(i).gameObject.activeSelf));
             output.WriteLine("hands: " + string.Join("; ", HandDBManager.HandTable.Select(h => h.No.AsInt + " " + h.Name.AsString + " " + h.Price.AsInt + Owned(h.IsRetained.AsBool, h.IsSelected.AsBool))) + "; skin " + Scene.HandSkin.sprite?.name);
             output.WriteLine("tables: " + string.Join("; ", TableDBManager.Table.Select(t => t.No.AsInt + " " + t.Name.AsString + " " + t.Price.AsInt + Owned(t.IsRetained.AsBool, t.IsSelected.AsBool))) + "; skin " + Scene.TableSkin.sprite?.name);
-            var masks = Scene.Spotlight.transform.Cast<Transform>().Where(t => t.name.StartsWith("Mask") && t.gameObject.activeSelf).Select(t => Vec(t.localPosition));
+            var masks = Scene.Spotlight.transform.Cast<Transform>().Where(t => t.name.StartsWith("Mask") && t.gameObject.activeSelf && t.localScale.x > 0).Select(t => Vec(t.localPosition));
             var questLines = Scene.MissionText.transform.parent.parent.Find("DescriptionLayer").Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.name.Substring("QuestLine".Length));
-            output.WriteLine("language " + LocalizationManager.CurrentLanguage + ", spotlight " + (Scene.Spotlight.gameObject.activeInHierarchy ? "on" : "off") + " masks " + string.Join(" ", masks)
+            output.WriteLine("language " + LocalizationManager.CurrentLanguage + " (dropdown " + Options() + "), spotlight " + (Scene.Spotlight.gameObject.activeInHierarchy ? "on" : "off") + " masks " + string.Join(" ", masks)
                 + ", tutorial text " + Shown(Scene.DescriptionText) + ", mission text " + Shown(Scene.MissionText) + ", quest lines " + string.Join(" ", questLines));
         }
 
+        string Options() => string.Join(", ", Scene.LanguageDropdown.options.Select((o, i) => i + " " + o.text));
         static string Owned(bool owned, bool selected) => selected ? " selected" : owned ? " owned" : "";
         static string Shown(UnityEngine.UI.Text text) => text.gameObject.activeInHierarchy ? "\"" + text.text + "\"" : "-";
         static string Flow(string flow) => flow == null ? "" : " (" + flow + ")";

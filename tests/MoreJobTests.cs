@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 13–24 of the game, each driven through the scene the start builds.</summary>
+    /// <summary>Jobs 13–24 of the game (the tutorials in two tests), each driven through the scene the start builds.</summary>
     public class MoreJobTests
     {
         static void SetLevels(GameRun game, string side, params int[] levels)
@@ -31,10 +31,20 @@ namespace Tests
             Assert.Contains("sound OFF", paused);
             Assert.Equal(0, (int)game.Static("NorraRo.Data.CommonService", "IsOnSound").AsInt);
             Assert.Contains("time scale 1", game.Do("click pause play", "show"));
+            game.AimAt(90);
+            Assert.DoesNotContain("AudioSource", game.Do("click ingame shoot", "run 1.5"));
             string gaveUp = game.Do("click ingame pause", "click pause giveUp", "run 2");
             Assert.Contains("[state] FailStage", gaveUp);
             Assert.Contains("[state] GameOver", gaveUp);
-            Assert.Contains("sound OFF", new GameRun(saveFolder: game.SaveFolder).Do("run 1", "click ingame pause", "show"));
+
+            // Started again with the sound OFF saved, the game stays silent until it is switched ON.
+            var again = new GameRun(saveFolder: game.SaveFolder);
+            again.StartGame();
+            again.AimAt(90);
+            string silent = again.Do("click ingame shoot", "run 1", "click ingame pause", "show");
+            Assert.Contains("sound OFF", silent);
+            Assert.DoesNotContain("AudioSource", silent);
+            Assert.Contains("AudioSource bumpedWallSound plays", again.Do("click pause setSound", "click pause play", "run 1"));
         }
 
         [Fact]
@@ -97,13 +107,16 @@ namespace Tests
             Assert.Contains("spotlight on masks (0, 300) (150, 150), tutorial text \"Hit every target with one shot.\"", control);
             Assert.Contains("[aim] Aming\n[aim] Wait", control);
             Assert.Contains("tutorial text \"Drag to aim the cue.\"", control);
-            Assert.Contains("tutorial text \"Press the button to shoot.\"", control);
+            Assert.Contains("spotlight on masks (0, -560), tutorial text \"Press the button to shoot.\"", control);
             game.Do("click spotlight", "run 1");
             game.AimAt(82);
             string rotate = game.Do("click ingame shoot", "run 6", "show", "click spotlight", "run 1");
             Assert.Contains("tutorial text \"A spinning ball bends off the walls.\"", rotate);
             game.AimAt(270);
-            string bumped = game.Do("click ingame shoot", "run 2", "show", "click spotlight", "run 5");
+            string bumped = game.Do("click ingame shoot");
+            while ((float)game.Static("UnityEngine.Time", "timeScale") > 0) bumped += game.Do("run 0.05");
+            // A click while the spotlight fades in does nothing: the earlier tutorial's action is gone.
+            bumped += game.Do("click spotlight", "run 1", "show", "click spotlight", "run 5");
             Assert.Contains("time scale 0", bumped);
             Assert.Contains("tutorial text \"A bumped wall opens a gap. Keep the ball inside!\"", bumped);
             Assert.Contains("[state] GameOver", bumped);
@@ -130,7 +143,7 @@ namespace Tests
         {
             var game = new GameRun();
             game.StartGame();
-            string output = game.Do("click ingame giveUp", "run 2", "click ingame ranking", "run 1", "show", "click ranking showUI", "click ranking close", "run 1", "show");
+            string output = game.Do("click ingame pause", "click pause giveUp", "run 2", "click ingame ranking", "run 1", "show", "click ranking showUI", "click ranking close", "run 1", "show");
             Assert.Contains("LeaderBoard LEADERBOARD_ID_PLACEHOLDER Weekly", output);
             Assert.Contains("screens: ranking", output);
             Assert.Contains("GPGS ShowLeaderBoardUI", output);
@@ -157,12 +170,13 @@ namespace Tests
         public void BackKeyOpensExitPauseOrGoesHome()
         {
             var game = new GameRun();
-            string exit = game.Do("run 3", "back", "run 1", "show", "click exit back", "run 1", "show");
-            Assert.Contains("screens: ingame, exit", exit);
-            Assert.Contains("screens: opening, ingame", exit);
+            // Pressed twice, back opens one exit popup, and one pause popup that gives time back.
+            Assert.Contains("screens: ingame, exit;", game.Do("run 3", "back", "back", "run 1", "show"));
+            Assert.Contains("screens: opening, ingame;", game.Do("click exit back", "run 1", "show"));
             game.Do("click opening start", "run 2");
-            Assert.Contains("screens: ingame, pause", game.Do("back", "show"));
-            string home = game.Do("click pause giveUp", "run 2", "back", "run 2");
+            Assert.Contains("screens: ingame, pause", game.Do("back", "back", "show"));
+            Assert.Contains("time scale 1", game.Do("click pause play", "show"));
+            string home = game.Do("back", "click pause giveUp", "run 2", "back", "run 2");
             Assert.Contains("[state] Opening (homeFlow)", home);
             var quit = game.Do("back", "run 1", "click exit exit");
             Assert.Contains("Application.Quit", quit);
@@ -174,13 +188,13 @@ namespace Tests
             var game = new GameRun();
             game.StartGame();
             game.CallStatic("UnityEngine.Advertisements.Advertisement", "SetReadyForTest", true);
-            string first = game.Do("click ingame giveUp", "run 2", "click ingame retry", "run 3");
+            string first = game.Do("click ingame pause", "click pause giveUp", "run 2", "click ingame retry", "run 3");
             Assert.DoesNotContain("Advertisement.Show", first);
             Assert.Contains("[state] ReadyGame (retryGame)", first);
-            string later = game.Do("click ingame giveUp", "run 181", "click ingame retry", "run 3");
+            string later = game.Do("click ingame pause", "click pause giveUp", "run 181", "click ingame retry", "run 3");
             Assert.Contains("Advertisement.Show video", later);
             Assert.Contains("[state] ReadyGame (retryGame)", later);
-            string soon = game.Do("click ingame giveUp", "run 2", "click ingame retry", "run 3");
+            string soon = game.Do("click ingame pause", "click pause giveUp", "run 2", "click ingame retry", "run 3");
             Assert.DoesNotContain("Advertisement.Show", soon);
             Assert.Contains("[state] ReadyGame (retryGame)", soon);
         }
@@ -189,25 +203,25 @@ namespace Tests
         public void FirstRunAnalyticsAreSentOnlyOnTheFirstRun()
         {
             var game = new GameRun();
-            string output = game.StartGame() + game.Do("click ingame giveUp", "run 2", "click ingame retry", "run 3", "click ingame giveUp", "run 2");
+            string output = game.StartGame() + game.Do("click ingame pause", "click pause giveUp", "run 2", "click ingame retry", "run 3", "click ingame pause", "click pause giveUp", "run 2");
             Assert.Contains("Analytics.CustomEvent Opening", output);
             Assert.Contains("Analytics.CustomEvent ReadyGame", output);
             Assert.Contains("Analytics.CustomEvent GameOver Times=1, Score=0", output);
             Assert.Contains("Analytics.CustomEvent GameOver Times=2, Score=0", output);
             var second = new GameRun(saveFolder: game.SaveFolder);
-            Assert.DoesNotContain("Analytics", second.StartGame() + second.Do("click ingame giveUp", "run 2"));
+            Assert.DoesNotContain("Analytics", second.StartGame() + second.Do("click ingame pause", "click pause giveUp", "run 2"));
         }
 
         [Fact]
         public void LanguageSwitchesTheTutorialTexts()
         {
             var game = new GameRun(shown: "");
-            game.Find("UnityEngine.UI.Dropdown").value = 1;
-            Assert.Equal("Japanese", (string)game.Static("I2.Loc.LocalizationManager", "CurrentLanguage"));
-            Assert.Contains("language English", game.Do("language English"));
-            Assert.Contains("language English", game.Do("language Klingon"));
-            game.Do("language Japanese");
+            Assert.Contains("language Japanese", game.Do("language Japanese"));
+            Assert.Contains("language Japanese", game.Do("language Klingon"));
+            Assert.Contains("language English (dropdown 0 English, 1 Japanese)", game.Do("language English", "show"));
+            Assert.Contains("language Japanese", game.Do("dropdown 1"));
             Assert.Contains("tutorial text \"1回のショットですべてのターゲットに当てよう。\"", game.StartGame() + game.Do("show"));
+            Assert.Contains("tutorial text \"Drag to aim the cue.\"", game.Do("dropdown 0", "click spotlight", "run 2.5", "show"));
         }
 
         [Fact]
@@ -217,6 +231,7 @@ namespace Tests
             game.Do("run 3", "click opening handshop", "run 1", "cell hand 2 buy", "click handshop tableShop", "run 1", "cell table 2 buy", "click tableshop close", "run 1", "click opening start", "run 2");
             ClearFirstStage(game);
             game.Do("click ingame pause", "click pause setSound", "click pause play");
+            Assert.All(System.IO.Directory.GetFiles(game.SaveFolder), file => Assert.DoesNotContain("Gold", System.IO.File.ReadAllText(file, System.Text.Encoding.Latin1)));
             var again = new GameRun(saveFolder: game.SaveFolder);
             string output = again.Do("run 3", "click opening start", "run 2", "click ingame pause", "show");
             Assert.Contains("saved gold 700, high score 1, sound OFF", output);

@@ -52,6 +52,13 @@ namespace Tests
             // The cue has slid in onto the ball.
             Assert.Equal(X(game.Scene.Ball.transform), X(game.Scene.Aim.transform), 1);
             Assert.Equal(Y(game.Scene.Ball.transform), Y(game.Scene.Aim.transform), 1);
+
+            // A new game after one that reached stage 1 starts again at stage 0 with the largest targets.
+            var again = new GameRun();
+            RaiseAWallThenFail(again);
+            string next = again.Do("click ingame home", "run 4", "click opening start", "run 2", "show");
+            Assert.Contains("stage 0,", next);
+            Assert.Matches("targets: on [^;]* size 120; on [^;]* size 120", next);
         }
 
         [Fact]
@@ -64,9 +71,7 @@ namespace Tests
             Assert.EndsWith("[aim] Wait\n", output);
             Assert.Contains("aim angle 180", output);
             // The ball (radius 20) at (0, -300) aimed left stops against the left wall at x = -300.
-            dynamic guide = GameRun.Field(game.Scene.Aim, "ballGuide").transform;
-            Assert.Equal(-280f, X(guide), 1);
-            Assert.Equal(-300f, Y(guide), 1);
+            Assert.Contains("guide line (0, -300) to (-260, -300), ball guide (-280, -300)", output);
         }
 
         [Fact]
@@ -79,10 +84,10 @@ namespace Tests
             Assert.Contains("[state] Animating (ShootAnimation)", output);
             Assert.Contains("AudioSource shootSound plays\n[state] MoveBall", output);
             float before = Y(game.Scene.Ball.transform);
-            game.Do("run 0.1");
+            string moved = game.Do("run 0.1", "show");
             Assert.Equal(0f, X(game.Scene.Ball.transform), 1);
             Assert.InRange(Y(game.Scene.Ball.transform) - before, 130, 150);
-            Assert.True((int)GameRun.Field(GameRun.Field(game.Scene.Ball, "wayLine"), "lineRendererCache").positionCount >= 2);
+            Assert.Contains("guide line -\nway line: (0, -300) ", moved);
         }
 
         [Fact]
@@ -111,7 +116,8 @@ namespace Tests
             Assert.Contains("covers Right: 1 1* 1 1 1 1 1 1 1", output);
             Assert.Contains("wall boxes 6, gaps 1", output);
             Assert.Equal(470f, X(game.Scene.Covers[22].transform), 1);
-            Assert.True((int)GameRun.Field(GameRun.Field(game.Scene.Ball, "wayLine"), "lineRendererCache").positionCount >= 3);
+            // The way line gains a point where the ball met the right wall.
+            Assert.Matches(@"way line: \(0, -300\) .* \(280, -300\) ", output);
         }
 
         [Fact]
@@ -133,7 +139,8 @@ namespace Tests
         {
             var game = new GameRun();
             game.StartGame();
-            string fromAim = game.Do("click ingame giveUp", "run 1");
+            string fromAim = game.Do("click ingame giveUp", "click ingame pause", "click pause giveUp", "run 1");
+            Assert.Contains("not shown: ingame giveUp", fromAim);
             Assert.Contains("[state] FailStage\n[aim] Hide", fromAim);
             Assert.Contains("[state] GameOver", fromAim);
             game.Do("click ingame home", "run 2", "click opening start", "run 2");
@@ -161,7 +168,11 @@ namespace Tests
         public void RetryTakesTheGoldRewindsAndReplaysTheLastStage()
         {
             var game = new GameRun();
-            RaiseAWallThenFail(game);
+            // A retry clicked on the title, where the button is hidden, is not kept for a later game over.
+            string refused = game.Do("run 3", "click ingame retry", "click ingame nothing");
+            Assert.Contains("not shown: ingame retry", refused);
+            Assert.Contains("no button nothing on ingame; buttons: retry, handshop, home, shoot, boost, giveUp, reset, pause, ranking", refused);
+            Assert.DoesNotContain("[state] TakeGold", RaiseAWallThenFail(game) + game.Do("run 2"));
             string output = game.Do("click ingame retry", "run 5", "show");
             Assert.Contains("[state] TakeGold (retryFlow)\n[state] Rewind (retryFlow)\n[state] ReadyGame (retryGame)\n[state] ReadyStage", output);
             Assert.Contains("saved gold 10", output);

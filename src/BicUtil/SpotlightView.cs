@@ -9,21 +9,33 @@ namespace BicUtil
     /// </summary>
     public class SpotlightView : MonoBehaviour
     {
-        private const float spotTime = 0.3f;
-
+        #region inspector
         [SerializeField] private CanvasGroup canvasGroup;
         [SerializeField] private GameObject[] masks = new GameObject[0];
+        #endregion inspector
+
+        #region privateField
+        private const float spotTime = 0.3f;
 
         private bool isButtonEnabled;
         private int openCount;
+        #endregion privateField
 
+        #region Event
         /// <summary>Run by OnClickedButton while the button is enabled.</summary>
         public Action OnClickedButtonActions;
+        #endregion Event
 
-        /// <summary>Activates the view and fades it in to alpha, then calls _onOpened.</summary>
+        #region publicMethod
+        /// <summary>
+        /// Activates the view and fades it in to alpha, then calls _onOpened; until the caller
+        /// enables it again, the button does nothing.
+        /// </summary>
         public void Open(Action _onOpened, float alpha = 0.7f, float time = 0.5f)
         {
             openCount++;
+            isButtonEnabled = false;
+            OnClickedButtonActions = null;
             gameObject.SetActive(true);
             canvasGroup.alpha = 0;
             LeanTween.alphaCanvas(canvasGroup, alpha, time).setIgnoreTimeScale(true).setOnComplete(() => _onOpened?.Invoke());
@@ -51,7 +63,9 @@ namespace BicUtil
         public void SetMask(int _index, Vector2 _position, Vector2 _scale)
         {
             if (_index < 0 || _index >= masks.Length)
+            {
                 return;
+            }
             masks[_index].SetActive(true);
             masks[_index].transform.localPosition = _position;
             masks[_index].transform.localScale = _scale;
@@ -60,7 +74,9 @@ namespace BicUtil
         public void DisableAllMask()
         {
             foreach (var mask in masks)
+            {
                 mask.SetActive(false);
+            }
         }
 
         /// <summary>Grows each shown mask from nothing to the scale SetMask gave it.</summary>
@@ -69,7 +85,9 @@ namespace BicUtil
             foreach (var mask in masks)
             {
                 if (!mask.activeSelf)
+                {
                     continue;
+                }
                 var scale = mask.transform.localScale;
                 mask.transform.localScale = Vector3.zero;
                 LeanTween.scale(mask, scale, spotTime).setIgnoreTimeScale(true);
@@ -82,7 +100,9 @@ namespace BicUtil
             foreach (var mask in masks)
             {
                 if (mask.activeSelf)
+                {
                     LeanTween.scale(mask, Vector3.zero, spotTime).setIgnoreTimeScale(true);
+                }
             }
             LeanTween.delayedCall(gameObject, spotTime, () => _callback?.Invoke()).setIgnoreTimeScale(true);
         }
@@ -96,7 +116,10 @@ namespace BicUtil
         public void OnClickedButton()
         {
             if (isButtonEnabled)
+            {
                 OnClickedButtonActions?.Invoke();
+            }
         }
+        #endregion publicMethod
     }
 }

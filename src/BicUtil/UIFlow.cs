@@ -18,7 +18,7 @@ namespace BicUtil.UIFlow
         /// Answering WaitForFinishCallback makes the flow wait for _finishCallback before it
         /// disables (or destroys) this UI and goes on.
         /// </summary>
-        OnCloseUIResult OnClosedUI(IUIFlowObject _fromUI, Action _finishCallback, object parameter);
+        OnCloseUIResult OnClosedUI(IUIFlowObject _fromUI, Action _finishCallback, object _parameter);
         void Destroy();
         void Disable();
         void Enable();
@@ -30,31 +30,51 @@ namespace BicUtil.UIFlow
     /// </summary>
     public class UIFlow : MonoBehaviourHardBase<UIFlow>
     {
+        #region innerClass
         private class Entry
         {
             public IUIFlowObject UI;
             public bool IsClosed;
         }
+        #endregion innerClass
 
+        #region privateField
         private readonly List<Entry> stack = new List<Entry>();
         private Action backKeyAction;
 
-        private Entry top => stack.Count > 0 ? stack[stack.Count - 1] : null;
+        private Entry top
+        {
+            get
+            {
+                return stack.Count > 0 ? stack[stack.Count - 1] : null;
+            }
+        }
+        #endregion privateField
 
+        #region MonoBehaviourMethods
         private void Update()
         {
             if (Input.GetKeyDown(KeyCode.Escape) && backKeyAction != null)
+            {
                 backKeyAction();
+            }
         }
+        #endregion MonoBehaviourMethods
 
+        #region publicMethod
         public void SetBackKeyAction(Action _action)
         {
             backKeyAction = _action;
         }
 
+        /// <summary>Entering the screen that is already on top does nothing.</summary>
         public void Enter(IUIFlowObject _ui, OpenMode _openMode = OpenMode.Change, object _parameter = null)
         {
             var previous = top;
+            if (previous != null && previous.UI == _ui)
+            {
+                return;
+            }
             stack.Add(new Entry { UI = _ui });
             if (previous != null && _openMode == OpenMode.Change)
             {
@@ -75,13 +95,17 @@ namespace BicUtil.UIFlow
         {
             var closed = top;
             if (closed == null)
+            {
                 return;
+            }
             stack.RemoveAt(stack.Count - 1);
             var below = top;
             close(closed.UI, below?.UI, _closeMode, _parameter, () =>
             {
                 if (below == null)
+                {
                     return;
+                }
                 if (below.IsClosed)
                 {
                     below.IsClosed = false;
@@ -114,7 +138,9 @@ namespace BicUtil.UIFlow
                 open(_ui, previous.UI, _parameter);
             }
         }
+        #endregion publicMethod
 
+        #region privateFunction
         private void open(IUIFlowObject _ui, IUIFlowObject _fromUI, object _parameter)
         {
             _ui.Enable();
@@ -131,24 +157,35 @@ namespace BicUtil.UIFlow
             Action finish = () =>
             {
                 if (_closeMode == CloseMode.Destroy)
+                {
                     _ui.Destroy();
+                }
                 else
+                {
                     _ui.Disable();
+                }
                 _onClosed?.Invoke();
             };
             var result = _ui.OnClosedUI(_toUI, () =>
             {
                 isCalled = true;
                 if (!isWaiting)
+                {
                     return;
+                }
                 isWaiting = false;
                 finish();
             }, _parameter);
             if (result == OnCloseUIResult.DoNotWait || isCalled)
+            {
                 finish();
+            }
             else
+            {
                 isWaiting = true;
+            }
         }
+        #endregion privateFunction
     }
 
     public static class UIFlowAnimations

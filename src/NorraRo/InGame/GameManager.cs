@@ -369,6 +369,7 @@ namespace NorraRo.InGame
             GameService.ResetGame();
             // A fresh game puts every wall back to level 1; a retry keeps the levels.
             WallService.ResetAllLevel();
+            GameService.CurrentStageNo.AsInt = 0;
             GameService.CreateStage(ball, targetManager.Targets, aim);
         }
         #endregion setNewGame

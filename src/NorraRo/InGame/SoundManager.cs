@@ -39,28 +39,33 @@ namespace NorraRo.InGame
             targetManager.OnBumped += PlayBumpedTarget;
             goldManager.OnThrowGold += PlayCoin;
 
-            // Plays the shoot sound each time the aim state changes to Shoot.
+            // Plays the shoot sound (while the sound is ON) each time the aim state changes to Shoot.
             Data.GameService.AimState.SetOnChangedStateTo(AimState.Shoot, PlayShoot);
         }
 
 
         public void PlayShoot()
         {
-            shootSound.Play();
+            // Silent while the pause popup's sound switch is OFF.
+            if (Data.CommonService.IsOnSound.AsInt == 1)
+                shootSound.Play();
         }
 
         public void PlayBumpedTarget()
         {
-            bumpedTargetSound.Play();
+            if (Data.CommonService.IsOnSound.AsInt == 1)
+                bumpedTargetSound.Play();
         }
 
         public void PlayBumpedWall()
         {
-            bumpedWallSound.Play();
+            if (Data.CommonService.IsOnSound.AsInt == 1)
+                bumpedWallSound.Play();
         }
         public void PlayCoin()
         {
-            coinSound.Play();
+            if (Data.CommonService.IsOnSound.AsInt == 1)
+                coinSound.Play();
         }
 
     }

@@ -50,6 +50,7 @@ namespace Example
         }
 
         bool quit;
+        string command;
 
         public bool Finished => quit || Engine.QuitRequested;
 
@@ -59,6 +60,7 @@ namespace Example
             var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) return;
             output.WriteLine("> " + line.Trim());
+            command = string.Join(" ", words);
             try
             {
                 switch (words[0])
@@ -118,6 +120,7 @@ namespace Example
                 output.WriteLine("not shown: " + screen + " " + button);
                 return;
             }
+            if (BehindSpotlight()) return;
             var method = target.GetType().GetMethod("OnClickedButton");
             Engine.Guard(() => method.Invoke(target, new object[] { button }));
         }
@@ -143,6 +146,7 @@ namespace Example
                 output.WriteLine("not shown: " + shop + " cell " + row);
                 return;
             }
+            if (BehindSpotlight()) return;
             var cell = table.transform.GetChild(0).GetChild(row - 1).GetComponent<TableViewCell>();
             Engine.Guard(() => cell.OnClickedButton(button));
         }
@@ -152,7 +156,16 @@ namespace Example
             var notifier = Scene.Touch;
             var touchEvent = phase == "down" ? notifier.OnTouchDown : phase == "move" ? notifier.OnTouchMove : phase == "up" ? notifier.OnTouchUp : null;
             if (touchEvent == null) throw new FormatException();
+            if (phase == "down" && BehindSpotlight()) return;
             Engine.Guard(() => touchEvent.Invoke(position));
+        }
+
+        /// <summary>While the spotlight is shown it takes every tap, as its full-screen layer does in the game.</summary>
+        bool BehindSpotlight()
+        {
+            if (!Scene.Spotlight.gameObject.activeInHierarchy) return false;
+            output.WriteLine("behind the spotlight: " + command);
+            return true;
         }
 
         void Show()

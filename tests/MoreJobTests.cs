@@ -56,8 +56,12 @@ namespace Tests
             Assert.Contains("hands: 1 Basic 0 owned; 2 Red Glove 100; 3 Blue Glove 300 selected; 4 Gold Glove 1000;", bought);
             Assert.Contains("skin Hands/Blue/Hand", bought);
             Assert.Contains("hands: 1 Basic 0 selected;", game.Do("cell hand 1 select", "cell hand 2 select", "show"));
-            // A hand without quest sides still gets a description that closes.
-            Assert.Contains("spotlight off", game.Do("cell hand 1 quest", "run 1", "click spotlight", "run 1", "show"));
+            // A hand without quest sides still gets a description that closes, once for a double
+            // click; the screens beneath take no taps meanwhile.
+            string described = game.Do("cell hand 1 quest", "run 1", "click handshop close", "cell hand 2 buy", "click spotlight", "run 0.2", "click spotlight", "run 1", "show");
+            Assert.Contains("behind the spotlight: click handshop close\n> cell hand 2 buy\nbehind the spotlight: cell hand 2 buy", described);
+            Assert.Contains("screens: ingame, handshop", described);
+            Assert.Contains("spotlight off", described);
             string quest = game.Do("cell hand 3 quest", "run 1", "show");
             Assert.Contains("spotlight on masks , tutorial text -, mission text -, quest lines Right Left", quest);
             Assert.Contains("screens: ingame, tableshop", game.Do("click spotlight", "run 1", "click handshop tableShop", "run 1", "show"));
@@ -103,23 +107,23 @@ namespace Tests
         public void TutorialsRunOnceOnAFirstGame()
         {
             var game = new GameRun(shown: "");
-            string control = game.StartGame() + game.Do("show", "click spotlight", "run 2.5", "show", "click spotlight", "run 1", "show");
+            string control = game.StartGame() + game.Do("click ingame pause", "touch down 0 0", "show", "click spotlight", "run 2.5", "show", "click spotlight", "run 1", "show");
+            Assert.Contains("behind the spotlight: click ingame pause\n> touch down 0 0\nbehind the spotlight: touch down 0 0\n> show\nstate ReadyStage, aim Wait, ball Wait, time scale 1", control);
             Assert.Contains("spotlight on masks (0, 300) (150, 150), tutorial text \"Hit every target with one shot.\"", control);
             Assert.Contains("[aim] Aming\n[aim] Wait", control);
             Assert.Contains("tutorial text \"Drag to aim the cue.\"", control);
             Assert.Contains("spotlight on masks (0, -560), tutorial text \"Press the button to shoot.\"", control);
             game.Do("click spotlight", "run 1");
-            game.AimAt(82);
-            string rotate = game.Do("click ingame shoot", "run 6", "show", "click spotlight", "run 1");
-            Assert.Contains("tutorial text \"A spinning ball bends off the walls.\"", rotate);
-            game.AimAt(270);
+            game.AimAt(222);
             string bumped = game.Do("click ingame shoot");
             while ((float)game.Static("UnityEngine.Time", "timeScale") > 0) bumped += game.Do("run 0.05");
             // A click while the spotlight fades in does nothing: the earlier tutorial's action is gone.
-            bumped += game.Do("click spotlight", "run 1", "show", "click spotlight", "run 5");
+            bumped += game.Do("click spotlight", "run 1", "show", "click spotlight", "run 8");
             Assert.Contains("time scale 0", bumped);
             Assert.Contains("tutorial text \"A bumped wall opens a gap. Keep the ball inside!\"", bumped);
-            Assert.Contains("[state] GameOver", bumped);
+            // A double click on the gold wall tutorial closes it once, not the next one too.
+            string rotate = game.Do("click spotlight", "run 0.5", "click spotlight", "run 2", "show");
+            Assert.Contains("spotlight on masks (64, 380), tutorial text \"A spinning ball bends off the walls.\"", rotate);
 
             var again = new GameRun(saveFolder: game.SaveFolder);
             Assert.Contains("spotlight off", again.StartGame() + again.Do("show"));

@@ -112,11 +112,15 @@ namespace BicUtil
             isButtonEnabled = _isEnabled;
         }
 
-        /// <summary>Joined to the view's button.</summary>
+        /// <summary>
+        /// Joined to the view's button; a click that runs the action disables the button until
+        /// its caller enables it again.
+        /// </summary>
         public void OnClickedButton()
         {
             if (isButtonEnabled)
             {
+                isButtonEnabled = false;
                 OnClickedButtonActions?.Invoke();
             }
         }

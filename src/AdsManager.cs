@@ -30,9 +30,8 @@ public class AdsManager : MonoBehaviourSoftBase<AdsManager>
     /// <summary>時間のチェック</summary>
     private void checkTime()
     {
-        // Adds the fixed step each frame rather than the real frame time, so the counter tracks
-        // the number of frames, not the time between them.
-        timeCounter += Time.fixedUnscaledDeltaTime;
+        // Adds the real, unscaled frame time, so the interval is counted in seconds at any frame rate.
+        timeCounter += Time.unscaledDeltaTime;
     }
 
     /// <summary>広告の再生</summary>

@@ -195,6 +195,8 @@ namespace Tests
             string first = game.Do("click ingame pause", "click pause giveUp", "run 2", "click ingame retry", "run 3");
             Assert.DoesNotContain("Advertisement.Show", first);
             Assert.Contains("[state] ReadyGame (retryGame)", first);
+            // About 170 seconds in: counted in real seconds at 60 frames a second, not yet 180.
+            Assert.DoesNotContain("Advertisement.Show", game.Do("click ingame pause", "click pause giveUp", "run 155", "click ingame retry", "run 3"));
             string later = game.Do("click ingame pause", "click pause giveUp", "run 181", "click ingame retry", "run 3");
             Assert.Contains("Advertisement.Show video", later);
             Assert.Contains("[state] ReadyGame (retryGame)", later);

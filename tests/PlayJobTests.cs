@@ -173,8 +173,12 @@ namespace Tests
             Assert.Contains("not shown: ingame retry", refused);
             Assert.Contains("no button nothing on ingame; buttons: retry, handshop, home, shoot, boost, giveUp, reset, pause, ranking", refused);
             Assert.DoesNotContain("[state] TakeGold", RaiseAWallThenFail(game) + game.Do("run 2"));
-            string output = game.Do("click ingame retry", "run 5", "show");
-            Assert.Contains("[state] TakeGold (retryFlow)\n[state] Rewind (retryFlow)\n[state] ReadyGame (retryGame)\n[state] ReadyStage", output);
+            string rewinding = game.Do("click ingame retry", "run 3.3", "show");
+            Assert.Contains("[state] TakeGold (retryFlow)\n[state] Rewind (retryFlow)\n", rewinding);
+            // Played backwards, the shot closes one of the two gaps it opened, then the other.
+            Assert.Contains("wall boxes 8, gaps 1", rewinding);
+            string output = game.Do("run 1.7", "show");
+            Assert.Contains("[state] ReadyGame (retryGame)\n[state] ReadyStage", output);
             Assert.Contains("saved gold 10", output);
             Assert.Contains("ball (-46, 132)", output);
             Assert.Contains("targets: on (-226, -197) size 120; on (-86, 382) size 120", output);

@@ -85,6 +85,11 @@ namespace NorraRo.HandShop
             displayGold(gold, string.Empty);
         }
 
+        private void OnDestroy()
+        {
+            CommonService.Gold.OnChangedValueActions -= displayGold;
+        }
+
         private void buyTable(BicDB.Container.IRecordContainer _record)
         {
             var table = _record as TableModel;

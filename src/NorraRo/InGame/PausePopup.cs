@@ -41,6 +41,11 @@ namespace NorraRo.InGame
       OnClickedButtonActions.Add( "play", play );
     }
 
+    void OnDestroy()
+    {
+      CommonService.IsOnSound.OnChangedValueActions -= setSoundImage;
+    }
+
     private void setSoundImage( IVariable _isOnSound , string _msg = "")
     {
       // 1 means on and any other value shows OFF; the knob sits at x = 46 when on and -46 when

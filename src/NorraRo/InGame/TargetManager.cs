@@ -98,9 +98,9 @@ namespace NorraRo.InGame
         {
             int rank = GameService.GetCurrentStage().Level.AsInt / ConfigManager.Instance.IntervalOfTargetSizeLeveling;
             float size = 120;
-            // Ranks 0 to 5 lose 5 per rank (rank 4 gives 100); beyond that 2 per rank (rank 8
-            // gives 94), floored at the configured minimum.
-            if (rank <= 5)
+            // Ranks 0 to 4 lose 5 per rank (rank 4 gives 100); from rank 5 on, 2 per rank past
+            // rank 5 (rank 5 gives 100, rank 8 gives 94), floored at the configured minimum.
+            if (rank < 5)
             {
                 size = (120 - (rank * 5));
             }

@@ -107,7 +107,7 @@ namespace NorraRo.Models
                 // The area is padded by 0.01 on each side, so a point exactly on an edge still
                 // matches. Example: centre (0,0), size (10,4) gives x -5.01..5.01 and y
                 // -2.01..2.01.
-                Rect wallArea = new Rect(wallInfo.InitialPosition.AsVector - new Vector2(Mathf.Abs(wallInfo.Size.AsVector.x) / 2f + 0.01f, Mathf.Abs(wallInfo.Size.AsVector.y) / 2f + 0.01f), new Vector2(Mathf.Abs(wallInfo.Size.AsVector.x + 0.02f), Mathf.Abs(wallInfo.Size.AsVector.y + 0.02f)));
+                Rect wallArea = new Rect(wallInfo.InitialPosition.AsVector - new Vector2(Mathf.Abs(wallInfo.Size.AsVector.x) / 2f + 0.01f, Mathf.Abs(wallInfo.Size.AsVector.y) / 2f + 0.01f), new Vector2(Mathf.Abs(wallInfo.Size.AsVector.x) + 0.02f, Mathf.Abs(wallInfo.Size.AsVector.y) + 0.02f));
                 // Bumped covers are skipped, so only a cover that is still standing can be found
                 // here.
                 if (!wallInfo.IsBumped.AsBool && wallInfo.PositionType.AsEnum == _positionType && wallArea.Contains(_position))

@@ -203,6 +203,13 @@ namespace NorraRo.UI {
             
         }
 
+        private void OnDestroy() {
+            GameService.CurrentStageNo.OnChangedValueActions -= setScore;
+            CommonService.Gold.OnChangedValueActions -= setGold;
+            CommonService.HighScore.OnChangedValueActions -= setHighScore;
+            CommonService.TodayHighScore.OnChangedValueActions -= setTodayHighScore;
+        }
+
         void setScore(IVariable _score, string _msg = "") {
             scoreText.text = _score.AsString;
             // While the stage is still below today's best, the label shows today's best; once the

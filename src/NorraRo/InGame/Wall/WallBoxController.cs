@@ -81,12 +81,12 @@ public class WallBoxController : MonoBehaviour, IRecordObject, IPullingObject, I
 
 	public void PlayRecord (float _timeScale = 1f)
 	{
-		Model.IsEnabled.AsBool = true;
+		Model.IsEnabled.AsBool = false;
 	}
 
 	public void RewindRecord (float _timeScale = 1f)
 	{
-		Model.IsEnabled.AsBool = false;
+		Model.IsEnabled.AsBool = true;
 	}
 
 	private void callRecordEvent (IVariable _isEnabled, string _msg = "")
